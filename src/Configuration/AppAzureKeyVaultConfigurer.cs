@@ -1,0 +1,8 @@
+using Microsoft.Extensions.Configuration;
+
+namespace Peltafen.Compliance.Configuration
+{
+    public partial class AppAzureKeyVaultConfigurer
+    {
+    }
+}

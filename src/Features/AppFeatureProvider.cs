@@ -1,0 +1,34 @@
+using System;
+using Abp.Application.Features;
+using Abp.Localization;
+using Abp.Runtime.Validation;
+using Abp.UI.Inputs;
+
+namespace Peltafen.Compliance.Features
+{
+    public class AppFeatureProvider : FeatureProvider
+    {
+        public override void SetFeatures(IFeatureDefinitionContext context)
+        {
+            Func<string, ILocalizableString> L = value => new LocalizableString(value, ComplianceConsts.LocalizationSourceName);
+
+            // Entered values must pass a numeric check from 1 to 1,000,000,000. The default is
+            // "0".
+            var maxUserCountFeature = context.Create(
+                AppFeatures.MaxUserCount,
+                defaultValue: "0",
+                displayName: L("MaximumUserCount"),
+                inputType: new SingleLineStringInputType(new NumericValueValidator(1, 1000000000))
+            );
+            // Keeps this limit off the pricing table.
+            maxUserCountFeature.Attributes["IsVisibleOnPricingTable"] = false;
+            
+            var chatFeature = context.Create(
+                AppFeatures.ChatFeature,
+                defaultValue: "false",
+                displayName: L("ChatFeature"),
+                inputType: new CheckboxInputType()
+            );
+        }
+    }
+}

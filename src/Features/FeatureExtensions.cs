@@ -1,0 +1,33 @@
+using System.Linq;
+using Abp.Application.Features;
+using Abp.Localization;
+using Abp.Localization.Sources;
+using Abp.Runtime.Validation;
+
+namespace Peltafen.Compliance.Features
+{
+    public static class FeatureExtensions
+    {
+        /// <summary>
+        /// Invalid values give an empty string. Selection inputs give the localized text, and any
+        /// other input returns the value unchanged.
+        /// </summary>
+        public static string GetValueText(this Feature feature, string value, ILocalizationContext localizationContext)
+        {
+            var inputType = feature.InputType;
+            if (!inputType.Validator.IsValid(value))
+            {
+                return string.Empty;
+            }
+
+            if (feature.InputType is ISingleSelectionFeatureInputType selectableInputType)
+            {
+                var selectedItem = selectableInputType.Items.FirstOrDefault(item => item.Value == value);
+                // The item's Value is used as the localization key.
+                return localizationContext.LocalizationManager.GetSource(ComplianceConsts.LocalizationSourceName).GetString(selectedItem.Value);
+            }
+
+            return value;
+        }
+    }
+}

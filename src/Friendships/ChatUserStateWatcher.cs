@@ -1,0 +1,59 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using Abp;
+using Abp.Dependency;
+using Abp.Events.Bus;
+using Abp.Extensions;
+using Abp.Runtime.Session;
+using Abp.RealTime;
+using Peltafen.Compliance.Debugging;
+
+namespace Peltafen.Compliance.Friendships
+{
+    public partial class ChatUserStateWatcher: ISingletonDependency
+    {
+        public void Initialize()
+        {
+            var allList = new List<IOnlineClient>();
+
+            // Reading UserId.Value throws for any online client that has no user id.
+            var friendUserClients = _onlineClientManager.GetAllClients()
+                    .Where(friend => friendListCacheItem.FriendUserIds.Contains(friend.UserId.Value))
+                    .ToList();
+
+            allList.AddRange(friendUserClients);
+
+            // Distinct collapses several connections of one user, such as two open tabs, into one
+            // identifier.
+            var users = allList.Select(l => new UserIdentifier(l.TenantId, l.UserId.GetValueOrDefault())).Distinct().ToList();
+
+            var allGroupClients = _onlineClientManager.GetAllClients();
+            // When nobody is online, no cache is refreshed.
+            if (allGroupClients.Count > 0)
+            {
+                // Not awaited: Initialize returns before any cache is updated, and exceptions
+                // thrown in the task never reach the caller.
+                Task.Run(async () => {
+                    await this.bulkUpdateCacheItem(users, allGroupClients);
+                });
+            }
+        }
+
+        private async Task bulkUpdateCacheItem(List<UserIdentifier> users, IReadOnlyList<IOnlineClient> allGroupClients)
+        {
+            foreach (var user in users)
+            {
+                await this._userFriendsCache.UpdateCacheAsync(user, cache =>
+                {
+                    // Each listed user's FriendUserIds is replaced by the ids of all online
+                    // clients that carry a user id, one entry per connection.
+                    cache.FriendUserIds.Clear();
+                    cache.FriendUserIds.AddRange(allGroupClients
+                        .Where(c => c.UserId.HasValue)
+                        .Select(c => c.UserId.GetValueOrDefault()));
+                });
+            }
+        }
+    }
+}

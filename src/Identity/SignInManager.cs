@@ -1,0 +1,36 @@
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using Abp;
+using Abp.Application.Features;
+using Abp.Authorization;
+using Abp.Configuration;
+using Abp.Domain.Repositories;
+using Abp.Domain.Uow;
+using Abp.Runtime.Caching;
+using Microsoft.AspNetCore.Authentication;
+using Microsoft.AspNetCore.Http;
+using Microsoft.AspNetCore.Identity;
+using Microsoft.Extensions.Logging;
+using Peltafen.Compliance.Authorization;
+using Peltafen.Compliance.Authorization.Roles;
+using Peltafen.Compliance.Authorization.Users;
+using Peltafen.Compliance.Configuration;
+using Peltafen.Compliance.MultiTenancy;
+
+namespace Peltafen.Compliance.Identity
+{
+    public class SignInManager : AbpSignInManager<Tenant, Role, User>
+    {
+        public async override Task<IEnumerable<AuthenticationScheme>> GetExternalAuthenticationSchemesAsync()
+        {
+            var identityOptions = Options as IdentityOptions;
+            // Mutates the options instance before the base lookup, replacing the
+            // AppConsts.UserIdentifier claim type; every later reader of this same instance sees
+            // the new value.
+            identityOptions.ClaimsIdentity.UserNameClaimType = ReplacedClaimTypes.UserName;
+
+            var schemes = await base.GetExternalAuthenticationSchemesAsync();
+            return schemes;
+        }
+    }
+}

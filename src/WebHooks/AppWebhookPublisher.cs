@@ -1,0 +1,25 @@
+using System.Threading.Tasks;
+using Abp.Webhooks;
+using Peltafen.Compliance.Authorization.Users;
+
+namespace Peltafen.Compliance.WebHooks
+{
+    /// <summary>
+    /// Sends the test webhook through the injected publisher.
+    /// </summary>
+    public class AppWebhookPublisher : ComplianceDomainServiceBase, IAppWebhookPublisher
+    {
+        private readonly IWebhookPublisher _webHookPublisher;
+
+        public AppWebhookPublisher(IWebhookPublisher webHookPublisher)
+        {
+            _webHookPublisher = webHookPublisher;
+        }
+
+        public async Task PublishTestWebhook()
+        {
+            // Sends no payload; subscribers receive only the event name.
+            await _webHookPublisher.PublishAsync(AppWebhookEvents.Test, null);
+        }
+    }
+}
