@@ -2,24 +2,36 @@ using Peltafen.Compliance.Authorization;
 using Abp.AspNetZeroCore;
 using Abp.AutoMapper;
 using Abp.Configuration.Startup;
+using Abp.BackgroundJobs;
+using Abp.Dependency;
+using Abp.Localization.Dictionaries.Xml;
 using Abp.Localization.Sources;
 using Abp.MailKit;
 using Abp.Modules;
+using Abp.Net.Mail.Smtp;
 using Abp.Reflection.Extensions;
+using Abp.Threading.BackgroundWorkers;
 using Abp.Timing;
 using Abp.Zero;
 using Abp.Zero.Configuration;
 using Abp.Zero.Ldap;
 using Castle.Core.Logging;
+using Castle.MicroKernel.Registration;
 using Peltafen.Compliance.Authorization.Delegation;
+using Peltafen.Compliance.Chat;
 using Peltafen.Compliance.Configuration;
+using Peltafen.Compliance.Documents.Zoho;
+using Peltafen.Compliance.DynamicEntityProperties;
+using Peltafen.Compliance.EntityHistory;
 using Peltafen.Compliance.Debugging;
 using Peltafen.Compliance.Features;
 using Peltafen.Compliance.Friendships.Cache;
 using Peltafen.Compliance.Localization;
 using Peltafen.Compliance.MultiTenancy;
 using Peltafen.Compliance.MultiTenancy.Payments;
+using Peltafen.Compliance.Net.Emailing;
 using Peltafen.Compliance.Notifications;
+using Peltafen.Compliance.WebHooks;
 using Peltafen.Compliance.Timing;
 
 namespace Peltafen.Compliance
@@ -40,6 +52,10 @@ namespace Peltafen.Compliance
     {
         public override void PreInitialize()
         {
+            // Swaps the framework's multi-tenancy configuration for the custom one; the framework
+            // registered its own before any module, so the custom one is made the default.
+            IocManager.IocContainer.Register(Component.For<IMultiTenancyConfig>().ImplementedBy<CustomMultiTenancyConfig>().IsDefault());
+
             //Adding authorization providers
             Configuration.Authorization.Providers.Add<AppAuthorizationProvider>();
 
@@ -51,13 +67,28 @@ namespace Peltafen.Compliance
 
             //Adding setting providers
             Configuration.Settings.Providers.Add<AppSettingProvider>();
+            Configuration.Settings.Providers.Add<ZohoSettingProvider>();
+
+            ComplianceLocalizationConfigurer.Configure(Configuration.Localization);
+
+            Configuration.Notifications.Providers.Add<AppNotificationProvider>();
+            Configuration.Notifications.Notifiers.Add<EmailRealTimeNotifier>();
+            Configuration.Webhooks.Providers.Add<AppWebhookDefinitionProvider>();
+            Configuration.DynamicEntityProperties.Providers.Add<AppDynamicEntityPropertyDefinitionProvider>();
+            Configuration.CustomConfigProviders.Add(new EntityHistoryConfigProvider());
+
+            Configuration.ReplaceService<ISmtpEmailSenderConfiguration, ComplianceSmtpEmailSenderConfiguration>(DependencyLifeStyle.Transient);
+            Configuration.ReplaceService<IMailKitSmtpBuilder, ComplianceMailKitSmtpBuilder>(DependencyLifeStyle.Transient);
+            Configuration.ReplaceService<IBackgroundJobManager, MyBackgroundJobManager>();
+            Configuration.ReplaceService<IChatCommunicator, NullChatCommunicator>(DependencyLifeStyle.Transient);
 
             //Adding custom AutoMapper configuration
             Configuration.Modules.AbpAutoMapper().Configurators.Add(CustomDtoMapper.CreateMappings);
 
             //Adding localization sources for domains
             Configuration.Localization.Sources.Extensions.Add(
-                new LocalizationSourceExtensionInfo("Backend", ComplianceConsts.LocalizationSourceName));
+                new LocalizationSourceExtensionInfo("Backend", new XmlEmbeddedFileLocalizationDictionaryProvider(
+                    typeof(ComplianceCoreModule).GetAssembly(), "Peltafen.Compliance.Localization.SourceFiles")));
 
             // Applies the friend cache item's sliding expiration to that named cache only; other
             // caches keep their defaults.
@@ -83,9 +114,10 @@ namespace Peltafen.Compliance
             //Configure Roles
             AppRoleConfig.Configure(Configuration.Modules.Zero().RoleManagement.StaticRoles);
 
-            // Swaps the framework's multi-tenancy configuration for the custom one; any resolution
-            // after this point gets the replacement.
-            Configuration.ReplaceService<IMultiTenancyConfig, CustomMultiTenancyConfig>();
+            var workerManager = IocManager.Resolve<IBackgroundWorkerManager>();
+            workerManager.Add(IocManager.Resolve<MyBackgroundJobManager>());
+            workerManager.Add(IocManager.Resolve<SubscriptionExpirationCheckWorker>());
+            workerManager.Add(IocManager.Resolve<SubscriptionExpireEmailNotifierWorker>());
         }
     }
 }

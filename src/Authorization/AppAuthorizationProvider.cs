@@ -22,13 +22,13 @@ namespace Peltafen.Compliance.Authorization
 
             #region Dashboard
 
-            var dashboard = comp.GetChildPermissionOrNull(AppPermissions.Pages_Compliance_Dashboard) ?? comp.CreateChildPermission(AppPermissions.Pages_Compliance_Dashboard, L("Dashboard"));
+            var dashboard = context.GetPermissionOrNull(AppPermissions.Pages_Compliance_Dashboard) ?? comp.CreateChildPermission(AppPermissions.Pages_Compliance_Dashboard, L("Dashboard"));
 
             #region Tablero Estadístico
 
             // Discarded because leaf permissions have no children to attach; only parent nodes are
             // kept in variables.
-            _ = dashboard.GetChildPermissionOrNull(AppPermissions.Pages_Compliance_Dashboard_Tablero) ?? dashboard.CreateChildPermission(
+            _ = context.GetPermissionOrNull(AppPermissions.Pages_Compliance_Dashboard_Tablero) ?? dashboard.CreateChildPermission(
                 AppPermissions.Pages_Compliance_Dashboard_Tablero, L("Tablero"));
 
             #endregion
@@ -36,7 +36,7 @@ namespace Peltafen.Compliance.Authorization
 
             #region Tablero Privado
 
-            _ = dashboard.GetChildPermissionOrNull(AppPermissions.Pages_Compliance_Dashboard_TableroPrivado) ?? dashboard.CreateChildPermission(
+            _ = context.GetPermissionOrNull(AppPermissions.Pages_Compliance_Dashboard_TableroPrivado) ?? dashboard.CreateChildPermission(
                 AppPermissions.Pages_Compliance_Dashboard_TableroPrivado, L("Tablero.Privado"));
 
             #endregion
@@ -47,24 +47,24 @@ namespace Peltafen.Compliance.Authorization
 
             #region Common
 
-            var common = comp.GetChildPermissionOrNull(AppPermissions.Pages_Compliance_Commons) ?? comp.CreateChildPermission(AppPermissions.Pages_Compliance_Commons, L("Common"));
+            var common = context.GetPermissionOrNull(AppPermissions.Pages_Compliance_Commons) ?? comp.CreateChildPermission(AppPermissions.Pages_Compliance_Commons, L("Common"));
 
 
             #region Clients
 
-            var clientePermiso = common.GetChildPermissionOrNull(AppPermissions.Pages_Compliance_Commons_Client) ?? common.CreateChildPermission(
+            var clientePermiso = context.GetPermissionOrNull(AppPermissions.Pages_Compliance_Commons_Client) ?? common.CreateChildPermission(
                 AppPermissions.Pages_Compliance_Commons_Client, L("Client"));
 
-            _ = clientePermiso.GetChildPermissionOrNull(AppPermissions.Pages_Compliance_Commons_Client_Create) ?? clientePermiso.CreateChildPermission(
+            _ = context.GetPermissionOrNull(AppPermissions.Pages_Compliance_Commons_Client_Create) ?? clientePermiso.CreateChildPermission(
                 AppPermissions.Pages_Compliance_Commons_Client_Create, L("Create"));
 
-            _ = clientePermiso.GetChildPermissionOrNull(AppPermissions.Pages_Compliance_Commons_Client_Edit) ?? clientePermiso.CreateChildPermission(
+            _ = context.GetPermissionOrNull(AppPermissions.Pages_Compliance_Commons_Client_Edit) ?? clientePermiso.CreateChildPermission(
                 AppPermissions.Pages_Compliance_Commons_Client_Edit, L("Edit"));
 
-            _ = clientePermiso.GetChildPermissionOrNull(AppPermissions.Pages_Compliance_Commons_Client_ChangeState) ?? clientePermiso.CreateChildPermission(
+            _ = context.GetPermissionOrNull(AppPermissions.Pages_Compliance_Commons_Client_ChangeState) ?? clientePermiso.CreateChildPermission(
                 AppPermissions.Pages_Compliance_Commons_Client_ChangeState, L("ChangeState"));
 
-            _ = clientePermiso.GetChildPermissionOrNull(AppPermissions.Pages_Compliance_Commons_Client_Delete) ?? clientePermiso.CreateChildPermission(
+            _ = context.GetPermissionOrNull(AppPermissions.Pages_Compliance_Commons_Client_Delete) ?? clientePermiso.CreateChildPermission(
                 AppPermissions.Pages_Compliance_Commons_Client_Delete, L("Delete"));
 
             #endregion
@@ -74,13 +74,13 @@ namespace Peltafen.Compliance.Authorization
 
             // The localization key is lowercase "commonAppData" and must match the resource entry
             // exactly.
-            var commonAppData = common.GetChildPermissionOrNull(AppPermissions.Pages_Compliance_Commons_CommonAppData) ?? common.CreateChildPermission(
+            var commonAppData = context.GetPermissionOrNull(AppPermissions.Pages_Compliance_Commons_CommonAppData) ?? common.CreateChildPermission(
                 AppPermissions.Pages_Compliance_Commons_CommonAppData, L("commonAppData"));
 
-            _ = commonAppData.GetChildPermissionOrNull(AppPermissions.Pages_Compliance_Commons_CommonAppData_Create) ?? commonAppData.CreateChildPermission(
+            _ = context.GetPermissionOrNull(AppPermissions.Pages_Compliance_Commons_CommonAppData_Create) ?? commonAppData.CreateChildPermission(
                 AppPermissions.Pages_Compliance_Commons_CommonAppData_Create, L("Create"));
 
-            _ = commonAppData.GetChildPermissionOrNull(AppPermissions.Pages_Compliance_Commons_CommonAppData_Edit) ?? commonAppData.CreateChildPermission(
+            _ = context.GetPermissionOrNull(AppPermissions.Pages_Compliance_Commons_CommonAppData_Edit) ?? commonAppData.CreateChildPermission(
                 AppPermissions.Pages_Compliance_Commons_CommonAppData_Edit, L("Edit"));
 
             #endregion

@@ -13,10 +13,8 @@ using System;
 using System.Linq;
 using System.Threading.Tasks;
 using Peltafen.Compliance.Authorization.Users;
-using Peltafen.Compliance.Chat.Dto;
 using Peltafen.Compliance.Friendships;
 using Peltafen.Compliance.Friendships.Cache;
-using Peltafen.Compliance.Friendships.Dto;
 
 namespace Peltafen.Compliance.Chat
 {
@@ -83,8 +81,8 @@ namespace Peltafen.Compliance.Chat
             // linked. The receiver's copy is written only if a friendship exists from the
             // receiver's side.
             var sharedMessageId = Guid.NewGuid();
-            await SaveAndSendMessageAsync(sender, receiver, message, sharedMessageId);
-            await SaveAndSendMessageAsync(receiver, sender, message, sharedMessageId);
+            await SaveAndSendMessageAsync(sender, receiver, message, sharedMessageId, ChatSide.Sender);
+            await SaveAndSendMessageAsync(receiver, sender, message, sharedMessageId, ChatSide.Receiver);
         }
 
         /// <summary>
@@ -123,7 +121,8 @@ namespace Peltafen.Compliance.Chat
             UserIdentifier senderIdentifier,
             UserIdentifier receiverIdentifier,
             string message,
-            Guid sharedMessageId)
+            Guid sharedMessageId,
+            ChatSide side)
         {
             // A missing friendship from this side means nothing is stored or pushed for this
             // owner.
@@ -133,7 +132,7 @@ namespace Peltafen.Compliance.Chat
                 return;
             }
 
-            var chatMessage = new ChatMessage(senderIdentifier, receiverIdentifier, friendship.State, ChatSide.Sender, message, sharedMessageId);
+            var chatMessage = new ChatMessage(senderIdentifier, receiverIdentifier, friendship.State, side, message, sharedMessageId);
             Save(chatMessage);
 
             //Send message to sender's clients if online

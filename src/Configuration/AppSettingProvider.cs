@@ -58,6 +58,7 @@ namespace Peltafen.Compliance.Configuration
                 new SettingDefinition(AppSettings.HostManagement.BillingAddress, "Example Street 100, Example City"),
 
                 new SettingDefinition(AppSettings.Email.UseHostDefaultEmailSettings, "false"),
+                new SettingDefinition(AppSettings.TenantManagement.UseHostDefaultTenantTheme, "false"),
 
                 // External Login Settings
                 new SettingDefinition(AppSettings.ExternalLoginSetting.Twitter_ConsumerKey,""),

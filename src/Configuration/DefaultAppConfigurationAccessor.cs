@@ -1,3 +1,4 @@
+using System;
 using Abp.Dependency;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.Hosting;
@@ -10,5 +11,14 @@ namespace Peltafen.Compliance.Configuration
     public class DefaultAppConfigurationAccessor : IAppConfigurationAccessor, ISingletonDependency
     {
         public IConfigurationRoot Configuration { get; }
+
+        /// <summary>
+        /// Reads the appsettings files the host copies beside its assemblies; the environment name
+        /// comes from DOTNET_ENVIRONMENT.
+        /// </summary>
+        public DefaultAppConfigurationAccessor()
+        {
+            Configuration = AppConfigurations.Get(AppContext.BaseDirectory, Environment.GetEnvironmentVariable("DOTNET_ENVIRONMENT"));
+        }
     }
 }

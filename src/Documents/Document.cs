@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using Abp.Domain.Entities;
 using Abp.Domain.Entities.Auditing;
@@ -13,9 +14,12 @@ namespace Peltafen.Compliance.Documents
     {
         public int? TenantId { get; set; }
         public virtual DocumentDefinition DocumentDefinition { get; set; }
+        [NotMapped]
+        public DocumentDefinition Definition => DocumentDefinition;
         public long UserId { get; set; }
         public virtual ICollection<UserTest> UserTests { get; set; }
         public virtual DocumentStatus Status { get; set; }
         public virtual bool CompleteTest { get; set; }
+        public virtual DateTime DueDate { get; set; }
     }
 }

@@ -12,7 +12,7 @@ namespace Peltafen.Compliance.Documents
     public class DocumentDistributionOu : FullAuditedEntity<long>
     {
         [Required]
-        public virtual long OuId { get; set; }
+        public virtual long OrganizationUnitId { get; set; }
 
         [ForeignKey("DocumentId")]
         public virtual DocumentDefinition Document { get; set; }

@@ -16,23 +16,13 @@ using System.Resources;
 using System.Threading.Tasks;
 using Peltafen.Compliance.Authorization.Roles;
 using Peltafen.Compliance.Authorization.Users;
-using Peltafen.Compliance.Authorization.Users.Profile;
-using Peltafen.Compliance.Collaborators;
-using Peltafen.Compliance.Collaborators.Dto;
-using Peltafen.Compliance.Collaborators.Notifications;
 using Peltafen.Compliance.Configuration;
 using Peltafen.Compliance.Documents.Zoho;
-using Peltafen.Compliance.Gathering;
-using Peltafen.Compliance.Gathering.Notifications;
 using Peltafen.Compliance.MultiTenancy;
 using Peltafen.Compliance.Net.Emailing;
-using Peltafen.Compliance.Net.Emailing.DataBuilders;
 using Peltafen.Compliance.Notifications;
 using Peltafen.Compliance.OrganizationUnitEx;
 using Peltafen.Compliance.Storage;
-using Peltafen.Compliance.Users;
-using Peltafen.Compliance.Users.Dto;
-using Peltafen.Compliance.Users.Notifications;
 
 namespace Peltafen.Compliance.Documents
 {
@@ -595,6 +585,53 @@ namespace Peltafen.Compliance.Documents
 
         #region Utility Methods
 
+        /// <summary>
+        /// Counts the distinct users that belong to the organization units of the given area and
+        /// level (a null key matches every unit), within the given tenant. With onlyActiveUsers set,
+        /// inactive users are left out.
+        /// </summary>
+        public async Task<double> GetTotalEmployeesByAreaUnit(long? areaUnitKey, long? levelKey, int? tenantId, bool onlyActiveUsers = false)
+        {
+            using (CurrentUnitOfWork.SetTenantId(tenantId))
+            {
+                var unitIds = await _organizationUnitDetailsRepository.GetAll()
+                    .Where(d => areaUnitKey == null || d.OrganizationUnitId == areaUnitKey)
+                    .Where(d => levelKey == null || d.LevelId == levelKey)
+                    .Select(d => d.OrganizationUnitId)
+                    .ToListAsync();
+
+                var userIds = await _userOrganizationUnitRepository.GetAll()
+                    .Where(u => unitIds.Contains(u.OrganizationUnitId))
+                    .Select(u => u.UserId)
+                    .Distinct()
+                    .ToListAsync();
+
+                if (onlyActiveUsers)
+                {
+                    userIds = UserManager.Users.Where(u => userIds.Contains(u.Id) && u.IsActive).Select(u => u.Id).ToList();
+                }
+
+                return userIds.Count;
+            }
+        }
+
+        /// <summary>
+        /// Returns the stored file whose id is the given text, or null when the text is not a file
+        /// id or no such file exists in the tenant.
+        /// </summary>
+        public async Task<BinaryObject> GetUserFileById(string fileId, int? tenantId)
+        {
+            if (!Guid.TryParse(fileId, out var id))
+            {
+                return null;
+            }
+
+            using (CurrentUnitOfWork.SetTenantId(tenantId))
+            {
+                return await _binaryObjectManager.GetOrNullAsync(id);
+            }
+        }
+
         public async Task UpdateDocDefinitionStatusAndRecordTransition(DocumentDefinition documentDefinition, DocumentDefinitionStatus newStatus)
         {
             // Update status after get info
@@ -683,7 +720,7 @@ namespace Peltafen.Compliance.Documents
             {
                 // Adds missing targets, then removes targets not in the new list, so the lists
                 // given become the full distribution; duplicates in them are inserted only once.
-                var existsDistributionLevels = this._distributionLevelRepository.GetAll().Where(l => l.DocumentId.Value == documentId).ToList();
+                var existsDistributionLevels = this._distributionLevelRepository.GetAll().Where(l => l.DocumentId == documentId).ToList();
 
                 foreach (var levelId in distributionLevels)
                 {
@@ -700,7 +737,7 @@ namespace Peltafen.Compliance.Documents
                     await this._distributionLevelRepository.DeleteAsync(item);
                 }
 
-                var existsDistributionOus = this._distributionOuRepository.GetAll().Where(l => l.DocumentId.Value == documentId).ToList();
+                var existsDistributionOus = this._distributionOuRepository.GetAll().Where(l => l.DocumentId == documentId).ToList();
 
                 foreach (var organizationId in distributionOus)
                 {

@@ -3,6 +3,7 @@ using Abp.Application.Features;
 using Abp.Localization;
 using Abp.Localization.Sources;
 using Abp.Runtime.Validation;
+using Abp.UI.Inputs;
 
 namespace Peltafen.Compliance.Features
 {
@@ -20,9 +21,9 @@ namespace Peltafen.Compliance.Features
                 return string.Empty;
             }
 
-            if (feature.InputType is ISingleSelectionFeatureInputType selectableInputType)
+            if (feature.InputType is ComboboxInputType selectableInputType)
             {
-                var selectedItem = selectableInputType.Items.FirstOrDefault(item => item.Value == value);
+                var selectedItem = selectableInputType.ItemSource.Items.FirstOrDefault(item => item.Value == value);
                 // The item's Value is used as the localization key.
                 return localizationContext.LocalizationManager.GetSource(ComplianceConsts.LocalizationSourceName).GetString(selectedItem.Value);
             }

@@ -7,6 +7,7 @@ using Abp.Events.Bus;
 using Abp.Extensions;
 using Abp.Runtime.Session;
 using Abp.RealTime;
+using Abp.Threading;
 using Peltafen.Compliance.Debugging;
 
 namespace Peltafen.Compliance.Friendships
@@ -18,7 +19,7 @@ namespace Peltafen.Compliance.Friendships
             var allList = new List<IOnlineClient>();
 
             // Reading UserId.Value throws for any online client that has no user id.
-            var friendUserClients = _onlineClientManager.GetAllClients()
+            var friendUserClients = AsyncHelper.RunSync(() => _onlineClientManager.GetAllClientsAsync())
                     .Where(friend => friendListCacheItem.FriendUserIds.Contains(friend.UserId.Value))
                     .ToList();
 
@@ -28,7 +29,7 @@ namespace Peltafen.Compliance.Friendships
             // identifier.
             var users = allList.Select(l => new UserIdentifier(l.TenantId, l.UserId.GetValueOrDefault())).Distinct().ToList();
 
-            var allGroupClients = _onlineClientManager.GetAllClients();
+            var allGroupClients = AsyncHelper.RunSync(() => _onlineClientManager.GetAllClientsAsync());
             // When nobody is online, no cache is refreshed.
             if (allGroupClients.Count > 0)
             {

@@ -30,12 +30,47 @@ namespace Peltafen.Compliance.Friendships
     public class FriendshipManager : ComplianceDomainServiceBase, IFriendshipManager
     {
         private readonly IRepository<Friendship, long> _friendshipRepository;
+        private readonly IRepository<Tenant> _tenantRepository;
 
         public FriendshipManager(
-            IRepository<Friendship, long> friendshipRepository
+            IRepository<Friendship, long> friendshipRepository,
+            IRepository<Tenant> tenantRepository
         )
         {
             this._friendshipRepository = friendshipRepository;
+            this._tenantRepository = tenantRepository;
+        }
+
+        /// <summary>
+        /// Creates the friendship on both sides in the request's state, each side only where it is
+        /// missing. The request carries the requester's names, which the friend's row shows; the
+        /// requester's row shows the friend's own user and tenancy names.
+        /// </summary>
+        [UnitOfWork]
+        public async Task CreateFriendshipRequestAsync(Friendship friendship)
+        {
+            var user = friendship.ToUserIdentifier();
+            var friend = friendship.ToFriendIdentifier();
+
+            if (await this.GetFriendshipOrNullAsync(friend, user) == null)
+            {
+                await this.CreateFriendshipAsync(new Friendship(friend, user, friendship.FriendTenancyName, friendship.FriendUserName, friendship.FriendProfilePictureId, friendship.State));
+            }
+
+            if (await this.GetFriendshipOrNullAsync(user, friend) == null)
+            {
+                User friendUser;
+                using (this.CurrentUnitOfWork.SetTenantId(friend.TenantId))
+                {
+                    friendUser = await this.UserManager.GetUserOrNullAsync(friend);
+                }
+
+                var friendTenant = friend.TenantId.HasValue ? await this._tenantRepository.FirstOrDefaultAsync(friend.TenantId.Value) : null;
+                await this.CreateFriendshipAsync(new Friendship(user, friend, friendTenant?.TenancyName, friendUser?.UserName, null, friendship.State));
+            }
+
+            // Saved now so that lookups later in the same unit of work find both rows.
+            await this.CurrentUnitOfWork.SaveChangesAsync();
         }
 
         [UnitOfWork]

@@ -37,7 +37,6 @@ namespace Peltafen.Compliance.Identity
                 .AddAbpSecurityStampValidator<SecurityStampValidator>()
                 .AddAbpUserClaimsPrincipalFactory<UserClaimsPrincipalFactory>()
                 .AddAbpLogInManager<LogInManager>()
-                .AddAbpSecurityStampValidator<SecurityStampValidator>()
                 .AddPermissionChecker<PermissionChecker>()
                 .AddDefaultTokenProviders();
         }

@@ -2,7 +2,10 @@ using System.Linq;
 using System.Security.Claims;
 using System.Threading.Tasks;
 using Abp.Authorization;
+using Abp.Runtime.Security;
+using Abp.Domain.Uow;
 using Microsoft.AspNetCore.Authentication.Cookies;
+using Microsoft.AspNetCore.Identity;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Options;
 using Peltafen.Compliance.Authorization;
@@ -14,6 +17,15 @@ namespace Peltafen.Compliance.Identity
 {
     public class SecurityStampValidator : AbpSecurityStampValidator<Tenant, Role, User>
     {
+        public SecurityStampValidator(
+            IOptions<SecurityStampValidatorOptions> options,
+            SignInManager signInManager,
+            ILoggerFactory loggerFactory,
+            IUnitOfWorkManager unitOfWorkManager)
+            : base(options, signInManager, loggerFactory, unitOfWorkManager)
+        {
+        }
+
         /// <summary>
         /// The principal is rebuilt before the base stamp check runs, so the base validation sees
         /// only the rebuilt claims.
@@ -30,8 +42,8 @@ namespace Peltafen.Compliance.Identity
                     currentPrincipal.Claims
                         .Where(c => c.Type != AbpClaimTypes.UserId)
                         .Where(c => c.Type != ReplacedClaimTypes.UserName)
-                        .ReplaceClaim(new Claim(AbpClaimTypes.UserId, currentPrincipal.FindFirst(ReplacedClaimTypes.UserDbId).Value))
-                        .ReplaceClaim(new Claim(ReplacedClaimTypes.UserName, currentPrincipal.FindFirst(AbpClaimTypes.UserName).Value))
+                        .Append(new Claim(AbpClaimTypes.UserId, currentPrincipal.FindFirst(ReplacedClaimTypes.UserDbId).Value))
+                        .Append(new Claim(ReplacedClaimTypes.UserName, currentPrincipal.FindFirst(AbpClaimTypes.UserName).Value))
                 )
             );
 

@@ -21,6 +21,18 @@ namespace Peltafen.Compliance.Identity
 {
     public class SignInManager : AbpSignInManager<Tenant, Role, User>
     {
+        public SignInManager(
+            UserManager userManager,
+            IHttpContextAccessor contextAccessor,
+            UserClaimsPrincipalFactory claimsFactory,
+            Microsoft.Extensions.Options.IOptions<IdentityOptions> optionsAccessor,
+            ILogger<SignInManager<User>> logger,
+            IAuthenticationSchemeProvider schemes,
+            IUserConfirmation<User> confirmation)
+            : base(userManager, contextAccessor, claimsFactory, optionsAccessor, logger, schemes, confirmation)
+        {
+        }
+
         public async override Task<IEnumerable<AuthenticationScheme>> GetExternalAuthenticationSchemesAsync()
         {
             var identityOptions = Options as IdentityOptions;

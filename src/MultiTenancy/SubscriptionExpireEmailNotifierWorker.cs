@@ -3,6 +3,7 @@ using Abp.Dependency;
 using Abp.Domain.Repositories;
 using Abp.Domain.Uow;
 using Abp.Extensions;
+using Abp.Threading;
 using Abp.Threading.BackgroundWorkers;
 using Abp.Timing;
 using Peltafen.Compliance.Authorization.Users;
@@ -25,7 +26,7 @@ namespace Peltafen.Compliance.MultiTenancy
                 // ending on 31 March.
                 var dateToCheckRemainingDayCount = Clock.Now.AddDays(30).ToDateOnlyUtc();
 
-                return WithEachTenantInSeparateUnitOfWork(
+                AsyncHelper.RunSync(() => WithEachTenantInSeparateUnitOfWork(
                     x => !x.HasUnlimitedTimeSubscription() &&
                          x.SubscriptionEndDateUtc.HasValue &&
                          x.SubscriptionEndDateUtc.Value.ToDateOnlyUtc() == dateToCheckRemainingDayCount,
@@ -36,13 +37,13 @@ namespace Peltafen.Compliance.MultiTenancy
                         try
                         {
                             var adminUser = await UserManager.FindByIdAsync(tenant.CreatorUserId?.ToString());
-                            adminUser.Surname = "";
-                            if (adminUser.Name == null)
-                            {
-                                adminUser.Name = tenant.Name;
-                            }
                             if (adminUser?.EmailAddress != null)
                             {
+                                adminUser.Surname = "";
+                                if (adminUser.Name == null)
+                                {
+                                    adminUser.Name = tenant.Name;
+                                }
                                 // The 30 passed here must match the offset used for
                                 // dateToCheckRemainingDayCount.
                                 await _subscriptionExpireEmailNotifier.NotifyAsync(tenant.Id, adminUser.ToUserIdentifier(), adminUser.Name + ' ' + adminUser.Surname , tenant.SubscriptionEndDateUtc.Value, 30);
@@ -52,7 +53,7 @@ namespace Peltafen.Compliance.MultiTenancy
                         {
                             Logger.Error(ex.Message, ex);
                         }
-                    });
+                    }));
             });
         }
     }

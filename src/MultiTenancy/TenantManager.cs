@@ -9,6 +9,7 @@ using Abp.Domain.Repositories;
 using Abp.Domain.Uow;
 using Abp.Extensions;
 using Abp.IdentityFramework;
+using Abp.MultiTenancy;
 using Abp.Runtime.Caching;
 using Abp.Runtime.Security;
 using Abp.Runtime.Session;
@@ -83,6 +84,9 @@ namespace Peltafen.Compliance.MultiTenancy
 				await CreateAsync(tenant);
 				await _unitOfWorkManager.Current.SaveChangesAsync(); //To get new tenant's id.
 				
+				// The new tenant's roles, admin user and synchronized data are read and written in that tenant.
+				using (_unitOfWorkManager.Current.SetTenantId(tenant.Id))
+				{
 				//Create static roles for new tenant
 				CheckErrors(await _roleManager.CreateStaticRoles(tenant.Id));
 
@@ -126,6 +130,7 @@ namespace Peltafen.Compliance.MultiTenancy
 					// Services run in descending Priority order, still inside the open unit of
 					// work.
 					await syncronizationService.OnNewTenantCreatedAsync(tenant);
+				}
 				}
 				
 				// Nothing is committed until this point; an exception above discards the tenant,

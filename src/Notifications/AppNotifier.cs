@@ -4,6 +4,7 @@ using System.Threading.Tasks;
 using Abp.Localization;
 using Abp.Notifications;
 using Abp;
+using Abp.Domain.Entities;
 using Peltafen.Compliance.Authorization.Users;
 using Peltafen.Compliance.Documents;
 using Peltafen.Compliance.MultiTenancy;
@@ -125,6 +126,76 @@ public class AppNotifier : ComplianceDomainServiceBase, IAppNotifier
                 L("DocumentExpiredNotificationMessage", document.Definition.Name, reader,document.DueDate.ToShortDateString())),
             severity: NotificationSeverity.Info,
             userIds: publishers);
+    }
+
+    /// <summary>
+    /// No user list is given, so it reaches the users subscribed to this notification and entity.
+    /// </summary>
+    public async Task DocumentMetadataUpdated(string title, string message, double totalEmployees, bool isGeneralDocument, EntityIdentifier entityIdentifier, NotificationSeverity severity, string status, UserInfo userInfo)
+    {
+        await _notificationPublisher.PublishAsync(
+            AppNotificationNames.DocumentMetadataUpdated,
+            CreateDocumentNotificationData("DocumentMetadataUpdatedNotificationMessage", title, message, totalEmployees, isGeneralDocument, status, userInfo),
+            entityIdentifier,
+            severity);
+    }
+
+    public async Task DocumentNeedsToBePublished(UserIdentifier user, string title, string message, double totalEmployees, bool isGeneralDocument, EntityIdentifier entityIdentifier, NotificationSeverity severity = NotificationSeverity.Info, string status = null, UserInfo userInfo = null)
+    {
+        await _notificationPublisher.PublishAsync(
+            AppNotificationNames.DocumentNeedsToBePublished,
+            CreateDocumentNotificationData("DocumentNeedsToBePublishedNotificationMessage", title, message, totalEmployees, isGeneralDocument, status, userInfo),
+            entityIdentifier,
+            severity,
+            userIds: new[] { user });
+    }
+
+    public async Task DocumentNeedsToBePublished(List<UserIdentifier> users, string title, string message, double totalEmployees, bool isGeneralDocument, EntityIdentifier entityIdentifier, NotificationSeverity severity = NotificationSeverity.Info, string status = null, UserInfo userInfo = null)
+    {
+        await _notificationPublisher.PublishAsync(
+            AppNotificationNames.DocumentNeedsToBePublished,
+            CreateDocumentNotificationData("DocumentNeedsToBePublishedNotificationMessage", title, message, totalEmployees, isGeneralDocument, status, userInfo),
+            entityIdentifier,
+            severity,
+            userIds: users.ToArray());
+    }
+
+    public async Task DocumentNeedsValidation(List<UserIdentifier> users, string title, string message, double totalEmployees, bool isGeneralDocument, EntityIdentifier entityIdentifier, NotificationSeverity severity = NotificationSeverity.Info, string status = null, UserInfo userInfo = null)
+    {
+        await _notificationPublisher.PublishAsync(
+            AppNotificationNames.DocumentNeedsValidation,
+            CreateDocumentNotificationData("DocumentNeedsValidationNotificationMessage", title, message, totalEmployees, isGeneralDocument, status, userInfo),
+            entityIdentifier,
+            severity,
+            userIds: users.ToArray());
+    }
+
+    public async Task NewMessage(string title, string message, NotificationSeverity severity, EntityIdentifier entityIdentifier, UserIdentifier user, string status)
+    {
+        var data = new MessageNotificationData(L("NewMessageNotificationMessage", title, message));
+        data["Title"] = title;
+        data["Status"] = status;
+
+        await _notificationPublisher.PublishAsync(
+            AppNotificationNames.NewMessage,
+            data,
+            entityIdentifier,
+            severity,
+            userIds: new[] { user });
+    }
+
+    /// <summary>
+    /// The title goes separately as well, so an e-mail of the notification can use it as subject.
+    /// </summary>
+    private MessageNotificationData CreateDocumentNotificationData(string localizationName, string title, string message, double totalEmployees, bool isGeneralDocument, string status, UserInfo userInfo)
+    {
+        var data = new MessageNotificationData(L(localizationName, title, message));
+        data["Title"] = title;
+        data["TotalEmployees"] = totalEmployees;
+        data["IsGeneralDocument"] = isGeneralDocument;
+        data["Status"] = status;
+        data["UserInfo"] = userInfo;
+        return data;
     }
     
     /// <summary>

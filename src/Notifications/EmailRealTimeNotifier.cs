@@ -31,6 +31,8 @@ public partial class EmailRealTimeNotifier : IRealTimeNotifier, ITransientDepend
                 users.Add(user);
             }
         }
+
+        await SendEmailsAsync(users, userNotifications);
     }
 
     /// <summary>

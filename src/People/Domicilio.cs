@@ -2,7 +2,6 @@ using Abp.Domain.Entities.Auditing;
 using Abp.Authorization.Users;
 using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;
-using Peltafen.Compliance.Common;
 using Abp.MultiTenancy;
 using Peltafen.Compliance.Commons;
 

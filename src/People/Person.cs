@@ -1,7 +1,6 @@
 using Abp.Authorization.Users;
 using Abp.Domain.Entities.Auditing;
 using Abp.MultiTenancy;
-using Peltafen.Compliance.Common;
 using Peltafen.Compliance.Commons;
 using Peltafen.Compliance.People.Customers;
 using Peltafen.Compliance.People.Suppliers;

@@ -1,6 +1,5 @@
 using Abp.Authorization.Users;
 using Abp.Domain.Entities.Auditing;
-using Peltafen.Compliance.Common;
 using Peltafen.Compliance.Commons;
 using Microsoft.EntityFrameworkCore;
 using System;

@@ -1,6 +1,7 @@
 using System;
 using Abp.Dependency;
 using System.Threading.Tasks;
+using Abp.Domain.Repositories;
 using Abp.UI;
 using Microsoft.EntityFrameworkCore;
 
@@ -11,25 +12,57 @@ namespace Peltafen.Compliance.Storage
     /// </summary>
     public class DbBinaryObjectManager : IBinaryObjectManager, ITransientDependency
     {
+        private readonly IRepository<BinaryObject, Guid> _binaryObjectRepository;
+
+        public DbBinaryObjectManager(IRepository<BinaryObject, Guid> binaryObjectRepository)
+        {
+            _binaryObjectRepository = binaryObjectRepository;
+        }
+
         public Task<BinaryObject> GetOrNullAsync(Guid id)
         {
-            throw new Exception("Cannot find file: " + id);
+            return _binaryObjectRepository.FirstOrDefaultAsync(id);
         }
 
         /// <summary>
-        /// Completes at once without keeping the file.
+        /// Inserts a new file (giving it an id when it has none) or updates the stored one with the
+        /// same id.
         /// </summary>
-        public Task SaveAsync(BinaryObject file)
+        public async Task SaveAsync(BinaryObject file)
         {
-            return Task.CompletedTask;
+            if (file.Id == Guid.Empty)
+            {
+                file.Id = Guid.NewGuid();
+            }
+
+            var stored = await _binaryObjectRepository.FirstOrDefaultAsync(file.Id);
+            if (stored is null)
+            {
+                await _binaryObjectRepository.InsertAsync(file);
+                return;
+            }
+
+            if (!ReferenceEquals(stored, file))
+            {
+                stored.TenantId = file.TenantId;
+                stored.Description = file.Description;
+                stored.Bytes = file.Bytes;
+                stored.ExpireDate = file.ExpireDate;
+            }
+
+            await _binaryObjectRepository.UpdateAsync(stored);
         }
 
         /// <summary>
-        /// Completes at once, whether or not the id exists.
+        /// Completes without error when the id does not exist.
         /// </summary>
-        public Task DeleteAsync(Guid id)
+        public async Task DeleteAsync(Guid id)
         {
-            return Task.CompletedTask;
+            var stored = await _binaryObjectRepository.FirstOrDefaultAsync(id);
+            if (stored is not null)
+            {
+                await _binaryObjectRepository.DeleteAsync(stored);
+            }
         }
     }
 }

@@ -1,4 +1,3 @@
-using Abp.AspNetZeroCore.Net;
 using Abp.Domain.Entities;
 using Microsoft.EntityFrameworkCore;
 using System.ComponentModel.DataAnnotations;

@@ -27,22 +27,22 @@ namespace Peltafen.Compliance.Documents.Zoho
         {
             // Chosen at compile time: debug builds go to one account path and release builds to
             // another.
-            var url = DebugHelper.IsDebug ? "https://creator.zoho.com/api/v2/solravel/" : "https://creator.zoho.com/api/v2/winsolravel/";
+            var url = DebugHelper.IsDebug ? await BaseUrlAsync(ZohoSettingNames.CreatorDebugApiUrl) : await BaseUrlAsync(ZohoSettingNames.CreatorApiUrl);
            
             var client = new RestClient(url + "sistemacumplimiento/DocumentManager/add");
 
             var request = new RestRequest(Method.POST);
             request.AddHeader("Content-Type", "application/json; ");
-            request.AddHeader("Authorization", "Zoho-oauthtoken <ZOHO_OAUTH_TOKEN>");
+            request.AddHeader("Authorization", await AuthorizationAsync());
             var processedContent = "";
             if (document.BinaryObjectId != null)
             {
                 // JsonStringValue quotes and escapes the text fields, so quotes or newlines in a
                 // title cannot break the body.
-                processedContent = @$"{{  ""Logics"":{JsonStringValue(document.Logic)}, ""Title_Document"":{JsonStringValue(document.Title)}, ""Characteristic_Title"":{document.Characteristics.Select(c => c.Id).Join(",")} }}";
+                processedContent = @$"{{  ""Logics"":{JsonStringValue(document.Logic)}, ""Title_Document"":{JsonStringValue(document.Title)}, ""Characteristic_Title"":[{document.Characteristics.Select(c => c.Id).Join(",")}] }}";
             }
             else {
-                processedContent = @$"{{  ""Logics"":{JsonStringValue(document.Logic)}, ""Title_Document"":{JsonStringValue(document.Title)}, ""Characteristic_Title"":{document.Characteristics.Select(c => c.Id).Join(",")} }}";
+                processedContent = @$"{{  ""Logics"":{JsonStringValue(document.Logic)}, ""Title_Document"":{JsonStringValue(document.Title)}, ""Characteristic_Title"":[{document.Characteristics.Select(c => c.Id).Join(",")}] }}";
             }
             ;
 
@@ -57,7 +57,7 @@ namespace Peltafen.Compliance.Documents.Zoho
 
         public async Task<string> EditDocument(string saveUrl, DocumentDefinition document, string lang = "es")
         {
-            var url = DebugHelper.IsDebug ? "https://creator.zoho.com/api/v2/solravel/" : "https://creator.zoho.com/api/v2/winsolravel/";
+            var url = DebugHelper.IsDebug ? await BaseUrlAsync(ZohoSettingNames.CreatorDebugApiUrl) : await BaseUrlAsync(ZohoSettingNames.CreatorApiUrl);
 
             // The binary object is uploaded before the PATCH, so the upload stands even if the
             // PATCH fails. Its result replaces the saveUrl argument and becomes the fallback's
@@ -68,7 +68,7 @@ namespace Peltafen.Compliance.Documents.Zoho
 
             var request = new RestRequest(Method.PATCH);
             request.AddHeader("Content-Type", "application/json; charset=UTF-8");
-            request.AddHeader("Authorization", "Zoho-oauthtoken <ZOHO_OAUTH_TOKEN>");
+            request.AddHeader("Authorization", await AuthorizationAsync());
             var document1 = "";
             // Example: characteristics with ExternalRecordId 7 and 9 give "[7,9]", and none gives
             // "[]".
@@ -77,11 +77,11 @@ namespace Peltafen.Compliance.Documents.Zoho
             var processedContent = "";
             if (document.BinaryObjectId != null)
             {
-                processedContent = @$"{{  ""data"": {{  ""Logics"": {JsonStringValue(document.Logic)}, ""Title_Document"":{JsonStringValue(document.Title)}, ""Characteristic_Title"":[{document1}] }} }}";
+                processedContent = @$"{{  ""data"": {{  ""Logics"": {JsonStringValue(document.Logic)}, ""Title_Document"":{JsonStringValue(document.Title)}, ""Characteristic_Title"":{document1} }} }}";
             }
             else
             {
-                processedContent = @$"{{   ""data"":{{  ""Logics"":{JsonStringValue(document.Logic)}, ""Title_Document"":{JsonStringValue(document.Title)}, ""Characteristic_Title"":{document.Characteristics.Select(c => c.Id).Join(",")} }} }}";//weird schema
+                processedContent = @$"{{   ""data"":{{  ""Logics"":{JsonStringValue(document.Logic)}, ""Title_Document"":{JsonStringValue(document.Title)}, ""Characteristic_Title"":[{document.Characteristics.Select(c => c.Id).Join(",")}] }} }}";//weird schema
             }
             ;
             request.AddParameter("text/plain", processedContent, ParameterType.RequestBody);
@@ -97,17 +97,17 @@ namespace Peltafen.Compliance.Documents.Zoho
                 var client3 = new RestClient(url + "consultorlegal/SistemaPrecreados/form/TaskEmailJob");
                 var request3 = new RestRequest(Method.POST);
                 request3.AddHeader("Content-Type", "application/json");
-                request3.AddHeader("Authorization", "Zoho-oauthtoken <ZOHO_OAUTH_TOKEN>");
+                request3.AddHeader("Authorization", await AuthorizationAsync());
                 // Category and Company must be set, and both dates must have values, because
                 // .Value on an empty nullable throws InvalidOperationException.
                 var recCreatorCode200 = "{  \"data\": {" +
                     "    \"Title_Document\": " + JsonStringValue(document.Title) + "," +
-                    "    \"Attach\": " + saveUrl + "," +
-                    "    \"Characteristic_Title\": [" + document1 + "]," +
+                    "    \"Attach\": " + JsonStringValue(saveUrl) + "," +
+                    "    \"Characteristic_Title\": " + document1 + "," +
                     "    \"Document_Category\": " + document.Category.Id + "," +
                     "    \"Document_Company\": " + document.Company.Id + "," +
-                    "    \"General_ExpirationDate\": " + document.GeneralExpirationDate.Value.ToZohoDateString() + "," +
-                    "    \"Publish_Date\": " + document.PublishDate.Value.ToZohoDateString() + "," +
+                    "    \"General_ExpirationDate\": " + JsonStringValue(document.GeneralExpirationDate.Value.ToZohoDateString()) + "," +
+                    "    \"Publish_Date\": " + JsonStringValue(document.PublishDate.Value.ToZohoDateString()) + "," +
                     "    \"Status_Legal_Control\": " + ((int)document.GeneralStatus).ToString() +
                     "  }}";
 
@@ -123,12 +123,12 @@ namespace Peltafen.Compliance.Documents.Zoho
         /// </summary>
         public async Task<string> ReadDocument(DocumentDefinition document, string lang = "es")
         {
-            var url = DebugHelper.IsDebug ? "https://creator.zoho.com/api/v2/solravel/" : "https://creator.zoho.com/api/v2/winsolravel/";
+            var url = DebugHelper.IsDebug ? await BaseUrlAsync(ZohoSettingNames.CreatorDebugApiUrl) : await BaseUrlAsync(ZohoSettingNames.CreatorApiUrl);
 
             var client = new RestClient(url+"consultorlegal/GestorDocumentos/DocumentManager/" + document.ExternalId.ToString() + "");
             var request = new RestRequest(Method.GET);
             request.AddHeader("Content-Type", "application/json; charset=UTF-8");
-            request.AddHeader("Authorization", "Zoho-oauthtoken <ZOHO_OAUTH_TOKEN>");
+            request.AddHeader("Authorization", await AuthorizationAsync());
            
             IRestResponse response = await client.ExecuteAsync(request);
 

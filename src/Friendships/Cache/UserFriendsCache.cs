@@ -49,12 +49,28 @@ namespace Peltafen.Compliance.Friendships.Cache
         public virtual void ResetUnreadMessageCount(UserIdentifier userIdentifier, UserIdentifier friendIdentifier)
         {
             var friend = GetUserFriendsCacheItemInternal(userIdentifier).Friends.FirstOrDefault(f => f.UserId == friendIdentifier.UserId && f.TenantId == friendIdentifier.TenantId);
+            if (friend == null)
+            {
+                return;
+            }
+
+            friend.UnreadMessageCount = 0;
+            StoreCacheItem(userIdentifier);
         }
 
         [UnitOfWork]
         public virtual void IncreaseUnreadMessageCount(UserIdentifier userIdentifier, UserIdentifier friendIdentifier, int change)
         {
+            // An item built from the database just now already counts the stored message.
+            var wasLoaded = IsCacheItemLoaded(userIdentifier);
             var friend = GetUserFriendsCacheItemInternal(userIdentifier).Friends.FirstOrDefault(f => f.UserId == friendIdentifier.UserId && f.TenantId == friendIdentifier.TenantId);
+            if (friend == null || !wasLoaded)
+            {
+                return;
+            }
+
+            friend.UnreadMessageCount += change;
+            StoreCacheItem(userIdentifier);
         }
 
         /// <summary>
@@ -116,7 +132,7 @@ namespace Peltafen.Compliance.Friendships.Cache
             string cachedUserFriendsJson = null;
             if (GetCacheItemOrNull(userIdentifier) == null)
             {
-                cachedUserFriendsJson = _cachePool.GetOrDefault(userIdentifier.ToUserIdentifierString()) as string;
+                cachedUserFriendsJson = _cachePool.Get(userIdentifier.ToUserIdentifierString(), key => GetUserFriendsCacheItemFromDatabase(userIdentifier).ToJsonString()) as string;
             }
 
             var cachedUserFriends = cachedUserFriendsJson.IsNullOrEmpty() ? GetCacheItemOrNull(userIdentifier).ToJsonString() : cachedUserFriendsJson.ToString();

@@ -19,5 +19,7 @@ namespace Peltafen.Compliance.Friendships.Cache
         public Guid? ProfilePictureId { get; set; }
 
         public List<FriendCacheItem> Friends { get; set; }
+
+        public List<long> FriendUserIds { get; set; } = new List<long>();
     }
 }

@@ -3,9 +3,6 @@ using System.ComponentModel.DataAnnotations.Schema;
 using Abp.Domain.Entities.Auditing;
 
 using Peltafen.Compliance.Commons;
-using Peltafen.Compliance.Externals;
-using Peltafen.Compliance.Locations;
-using Peltafen.Compliance.Structures;
 
 namespace Peltafen.Compliance.People.Structures
 {

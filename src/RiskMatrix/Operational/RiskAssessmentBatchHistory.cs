@@ -2,7 +2,6 @@
     using System.ComponentModel.DataAnnotations;
     using System.ComponentModel.DataAnnotations.Schema;
     using Abp.Domain.Entities.Auditing;
-    using Peltafen.Compliance.Agent;
 
     namespace Peltafen.Compliance.RiskMatrix.Operational
 {

@@ -2,7 +2,6 @@ using System;
 using Abp.Domain.Entities.Auditing;
 using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;
-using Peltafen.Compliance.Sistema.DataSet;
 
 namespace Peltafen.Compliance.RiskMatrix.Operational
 {

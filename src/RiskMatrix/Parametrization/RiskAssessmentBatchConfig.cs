@@ -5,8 +5,6 @@ using Abp.Domain.Entities.Auditing;
 using Abp.Extensions;
 using Microsoft.EntityFrameworkCore;
 using Newtonsoft.Json;
-using Peltafen.Compliance.Sistema.DataSet;
-using Peltafen.Compliance.Parametrization;
 
 namespace Peltafen.Compliance.RiskMatrix.Parametrization
 {

@@ -16,23 +16,27 @@ namespace Peltafen.Compliance.Authentication.TwoFactor.Google
         /// </summary>
         public const string Name = "GoogleAuthenticator";
 
+        private readonly GoogleTwoFactorAuthenticateService _googleTwoFactorAuthenticateService;
+
         public GoogleAuthenticatorProvider(GoogleTwoFactorAuthenticateService googleTwoFactorAuthenticateService)
         {
+            _googleTwoFactorAuthenticateService = googleTwoFactorAuthenticateService;
         }
 
         public Task<string> GenerateAsync(string purpose, UserManager<User> userManager, User user)
         {
-            return Task.FromResult(string.Empty);
+            var setupCode = _googleTwoFactorAuthenticateService.GenerateSetupCode("Peltafen.Compliance", user.EmailAddress, user.GoogleAuthenticatorKey);
+            return Task.FromResult(setupCode.ManualEntryKey);
         }
 
         public Task<bool> ValidateAsync(string purpose, string token, UserManager<User> userManager, User user)
         {
-            return Task.FromResult(false);
+            return Task.FromResult(_googleTwoFactorAuthenticateService.ValidateTwoFactorPin(user.GoogleAuthenticatorKey, token));
         }
 
         public Task<bool> CanGenerateTwoFactorTokenAsync(UserManager<User> userManager, User user)
         {
-            return Task.FromResult(false);
+            return Task.FromResult(user.IsTwoFactorEnabled && !string.IsNullOrEmpty(user.GoogleAuthenticatorKey));
         }
     }
 }

@@ -1,0 +1,9 @@
+namespace Peltafen.Compliance.Authorization.Users
+{
+    /// <summary>
+    /// Sends the e-mails addressed to users.
+    /// </summary>
+    public interface IUserEmailer
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace Peltafen.Compliance
+{
+    public interface IAppFolders
+    {
+        string SampleProfileImagesFolder { get; }
+
+        string WebLogsFolder { get; set; }
+    }
+}

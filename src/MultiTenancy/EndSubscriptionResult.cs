@@ -1,0 +1,8 @@
+namespace Peltafen.Compliance.MultiTenancy
+{
+    public enum EndSubscriptionResult
+    {
+        Success,
+        AlreadyFreeEdition
+    }
+}

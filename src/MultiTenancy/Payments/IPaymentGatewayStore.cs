@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace Peltafen.Compliance.MultiTenancy.Payments
+{
+    public interface IPaymentGatewayStore
+    {
+        List<PaymentGatewayModel> GetActiveGateways();
+    }
+}

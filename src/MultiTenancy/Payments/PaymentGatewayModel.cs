@@ -1,0 +1,9 @@
+namespace Peltafen.Compliance.MultiTenancy.Payments
+{
+    public class PaymentGatewayModel
+    {
+        public string GatewayType { get; set; }
+
+        public string Setting { get; set; }
+    }
+}

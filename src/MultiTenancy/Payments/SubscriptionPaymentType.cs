@@ -1,0 +1,9 @@
+namespace Peltafen.Compliance.MultiTenancy.Payments
+{
+    public enum SubscriptionPaymentType
+    {
+        Manual = 0,
+        RecurringAutomatic = 1,
+        RecurringManual = 2
+    }
+}

@@ -1,0 +1,6 @@
+namespace Peltafen.Compliance.Net.Emailing;
+
+public interface IEmailTemplateProvider
+{
+    string GetDefaultTemplate(int? tenantId);
+}

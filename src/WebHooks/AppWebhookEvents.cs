@@ -1,0 +1,7 @@
+namespace Peltafen.Compliance.WebHooks
+{
+    public static class AppWebhookEvents
+    {
+        public const string Test = "App.TestWebhook";
+    }
+}

@@ -1,0 +1,9 @@
+using System.Threading.Tasks;
+
+namespace Peltafen.Compliance.WebHooks
+{
+    public interface IAppWebhookPublisher
+    {
+        Task PublishTestWebhook();
+    }
+}

@@ -1,0 +1,8 @@
+using Abp.TestBase;
+
+namespace Peltafen.Compliance.Tests
+{
+    public abstract class ComplianceTestBase : AbpIntegratedTestBase<ComplianceTestModule>
+    {
+    }
+}
