@@ -9,6 +9,7 @@ using Abp.Localization.Sources;
 using Abp.MailKit;
 using Abp.Modules;
 using Abp.Net.Mail.Smtp;
+using Abp.RealTime;
 using Abp.Reflection.Extensions;
 using Abp.Threading.BackgroundWorkers;
 using Abp.Timing;
@@ -103,6 +104,7 @@ namespace Peltafen.Compliance
             // Registers this assembly's conventional dependencies, including the singleton job
             // manager and app folders.
             IocManager.RegisterAssemblyByConvention(typeof(ComplianceCoreModule).GetAssembly());
+            IocManager.IocContainer.Register(Component.For<IOnlineClientManager<ChatChannel>>().ImplementedBy<ChatOnlineClientManager>().Named("ChatChannelOnlineClientManager").LifestyleSingleton());
         }
 
         /// <summary>

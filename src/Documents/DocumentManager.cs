@@ -145,7 +145,7 @@ namespace Peltafen.Compliance.Documents
         [UnitOfWork]
         public async Task<DocumentDefinition> UpdateDocumentDefinition(long id, DateTime newEffectiveDate, long userId, string newDescription = null)
         {
-            var documentDefinition = await _documentDefinitionRepository.FirstOrDefaultAsync(id);
+            var documentDefinition = await _documentDefinitionRepository.GetAllIncluding(d => d.DocumentType).FirstOrDefaultAsync(d => d.Id == id);
             // The notification is sent before the new values are assigned, so it carries the old
             // Name and the pre-edit metadata.
             using (CurrentUnitOfWork.SetTenantId(documentDefinition.TenantId))
@@ -180,7 +180,7 @@ namespace Peltafen.Compliance.Documents
         [UnitOfWork]
         public async Task<DocumentDefinition> UpdateDocumentDefinition(long id, DateTime newEffectiveDate, long userId, string name, string newDescription = null)
         {
-            var documentDefinition = await _documentDefinitionRepository.FirstOrDefaultAsync(id);
+            var documentDefinition = await _documentDefinitionRepository.GetAllIncluding(d => d.DocumentType).FirstOrDefaultAsync(d => d.Id == id);
             // Same flow as the overload above; this one also renames, and the notification title
             // still shows the name in place before the rename.
             using (CurrentUnitOfWork.SetTenantId(documentDefinition.TenantId))
@@ -544,7 +544,7 @@ namespace Peltafen.Compliance.Documents
 
             // Inserted before upload so the new definition exists even if the upload fails; its
             // Zoho fields stay unset in that case.
-            await _documentDefinitionRepository.InsertAsync(newDocumentDefinition);
+            await _documentDefinitionRepository.InsertAndGetIdAsync(newDocumentDefinition);
 
             // Example: type "Policy", version 3, name "Privacy", date 1 Feb 2024 gives "Policy v3
             // Privacy [01/02/2024]" with accents removed.
@@ -663,7 +663,7 @@ namespace Peltafen.Compliance.Documents
                 {
                     // Answers must be loaded with the question; if they are not, Answers is null
                     // and the next steps throw.
-                    var existsQuestion = this._testRepository.GetAll().Where(p => p.Id == item.Id).FirstOrDefault();
+                    var existsQuestion = this._testRepository.GetAll().Include(p => p.Answers).Where(p => p.Id == item.Id).FirstOrDefault();
 
                     if (existsQuestion is not null)
                     {
@@ -722,7 +722,7 @@ namespace Peltafen.Compliance.Documents
                 // given become the full distribution; duplicates in them are inserted only once.
                 var existsDistributionLevels = this._distributionLevelRepository.GetAll().Where(l => l.DocumentId == documentId).ToList();
 
-                foreach (var levelId in distributionLevels)
+                foreach (var levelId in distributionLevels.Distinct())
                 {
                     if (!existsDistributionLevels.Any(p => p.LevelId == levelId))
                     {
@@ -739,7 +739,7 @@ namespace Peltafen.Compliance.Documents
 
                 var existsDistributionOus = this._distributionOuRepository.GetAll().Where(l => l.DocumentId == documentId).ToList();
 
-                foreach (var organizationId in distributionOus)
+                foreach (var organizationId in distributionOus.Distinct())
                 {
                     if (!existsDistributionOus.Any(p => p.OrganizationUnitId == organizationId))
                     {

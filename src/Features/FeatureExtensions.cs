@@ -24,6 +24,11 @@ namespace Peltafen.Compliance.Features
             if (feature.InputType is ComboboxInputType selectableInputType)
             {
                 var selectedItem = selectableInputType.ItemSource.Items.FirstOrDefault(item => item.Value == value);
+                if (selectedItem == null)
+                {
+                    return string.Empty;
+                }
+
                 // The item's Value is used as the localization key.
                 return localizationContext.LocalizationManager.GetSource(ComplianceConsts.LocalizationSourceName).GetString(selectedItem.Value);
             }

@@ -19,7 +19,8 @@ namespace Peltafen.Compliance.WebHooks
         public async Task PublishTestWebhook()
         {
             // Sends no payload; subscribers receive only the event name.
-            await _webHookPublisher.PublishAsync(AppWebhookEvents.Test, null);
+            // An empty object: Abp's publisher, an application service, rejects a null data argument.
+            await _webHookPublisher.PublishAsync(AppWebhookEvents.Test, new { });
         }
     }
 }

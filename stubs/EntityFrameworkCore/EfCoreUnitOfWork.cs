@@ -94,6 +94,7 @@ namespace Abp.EntityFrameworkCore
             foreach (var own in _ownTransactions)
             {
                 own.Transaction.Commit();
+                OpenTransactions.Remove(own.Connection);
             }
         }
 
@@ -103,6 +104,7 @@ namespace Abp.EntityFrameworkCore
             foreach (var own in _ownTransactions)
             {
                 await own.Transaction.CommitAsync();
+                OpenTransactions.Remove(own.Connection);
             }
         }
 

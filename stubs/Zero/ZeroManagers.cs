@@ -108,7 +108,7 @@ namespace Microsoft.Extensions.DependencyInjection
             builder.Services.AddTransient(implementation);
             foreach (var service in services)
             {
-                builder.Services.AddTransient(service, provider => provider.GetRequiredService(implementation));
+                builder.Services.AddTransient(service, implementation);
             }
 
             return builder;

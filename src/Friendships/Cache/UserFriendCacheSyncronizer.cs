@@ -30,7 +30,8 @@ namespace Peltafen.Compliance.Friendships.Cache
                                      UserId = eventData.Entity.FriendUserId,
                                      FriendUserName = eventData.Entity.FriendUserName,
                                      FriendTenancyName = eventData.Entity.FriendTenancyName,
-                                     FriendProfilePictureId = eventData.Entity.FriendProfilePictureId
+                                     FriendProfilePictureId = eventData.Entity.FriendProfilePictureId,
+                                     State = eventData.Entity.State
                                  });
 
             // This entry sits in the friend's list and points back at the owning user.
@@ -40,7 +41,8 @@ namespace Peltafen.Compliance.Friendships.Cache
                                                UserId = userId.UserId,
                                                FriendUserName = eventData.Entity.FriendUserName,
                                                FriendTenancyName = eventData.Entity.FriendTenancyName,
-                                               FriendProfilePictureId = eventData.Entity.FriendProfilePictureId
+                                               FriendProfilePictureId = eventData.Entity.FriendProfilePictureId,
+                                               State = eventData.Entity.State
                                            });
         }
 

@@ -11,14 +11,14 @@ namespace Peltafen.Compliance.MultiTenancy
     /// Copies the host's document types, levels and user positions marked UseAsDefaultInNewTenants into
     /// the new tenant.
     /// </summary>
-    public class DefaultDataHostSyncronizationService : IHostDataSyncronizationService, ITransientDependency
+    public class DefaultHostDataSyncronizationService : IHostDataSyncronizationService, ITransientDependency
     {
         private readonly IUnitOfWorkManager _unitOfWorkManager;
         private readonly IRepository<DocumentType, long> _documentTypeRepository;
         private readonly IRepository<Level, long> _levelRepository;
         private readonly IRepository<UserPosition, long> _userPositionRepository;
 
-        public DefaultDataHostSyncronizationService(
+        public DefaultHostDataSyncronizationService(
             IUnitOfWorkManager unitOfWorkManager,
             IRepository<DocumentType, long> documentTypeRepository,
             IRepository<Level, long> levelRepository,
