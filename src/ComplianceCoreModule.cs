@@ -31,6 +31,7 @@ using Peltafen.Compliance.Localization;
 using Peltafen.Compliance.MultiTenancy;
 using Peltafen.Compliance.MultiTenancy.Payments;
 using Peltafen.Compliance.Net.Emailing;
+using Peltafen.Compliance.Net.Sms;
 using Peltafen.Compliance.Notifications;
 using Peltafen.Compliance.WebHooks;
 using Peltafen.Compliance.Timing;
@@ -82,6 +83,7 @@ namespace Peltafen.Compliance
             Configuration.ReplaceService<IMailKitSmtpBuilder, ComplianceMailKitSmtpBuilder>(DependencyLifeStyle.Transient);
             Configuration.ReplaceService<IBackgroundJobManager, MyBackgroundJobManager>();
             Configuration.ReplaceService<IChatCommunicator, NullChatCommunicator>(DependencyLifeStyle.Transient);
+            Configuration.ReplaceService<ISmsSender, SmsSender>(DependencyLifeStyle.Transient);
 
             //Adding custom AutoMapper configuration
             Configuration.Modules.AbpAutoMapper().Configurators.Add(CustomDtoMapper.CreateMappings);

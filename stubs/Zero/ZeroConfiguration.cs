@@ -83,6 +83,7 @@ namespace Abp.Zero
 
             Configuration.ReplaceService<ISettingStore, Abp.Configuration.SettingStore>(DependencyLifeStyle.Transient);
             Configuration.ReplaceService<Abp.BackgroundJobs.IBackgroundJobStore, Abp.BackgroundJobs.BackgroundJobStore>(DependencyLifeStyle.Transient);
+            Configuration.ReplaceService<Abp.Notifications.INotificationStore, Abp.Notifications.NotificationStore>(DependencyLifeStyle.Transient);
             Configuration.ReplaceService<Abp.Webhooks.IWebhookSubscriptionsStore, Abp.Webhooks.WebhookSubscriptionsStore>(DependencyLifeStyle.Transient);
             Configuration.ReplaceService<Abp.Webhooks.IWebhookEventStore, Abp.Webhooks.WebhookEventStore>(DependencyLifeStyle.Transient);
             Configuration.ReplaceService<Abp.Webhooks.IWebhookSendAttemptStore, Abp.Webhooks.WebhookSendAttemptStore>(DependencyLifeStyle.Transient);

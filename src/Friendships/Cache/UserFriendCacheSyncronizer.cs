@@ -1,3 +1,4 @@
+using System.Linq;
 using Abp;
 using Abp.Dependency;
 using Abp.Events.Bus.Entities;
@@ -34,14 +35,22 @@ namespace Peltafen.Compliance.Friendships.Cache
                                      State = eventData.Entity.State
                                  });
 
-            // This entry sits in the friend's list and points back at the owning user.
+            // This entry sits in the friend's list and points back at the owning user. The row names
+            // only the friend, so the owner's names come from the owner's loaded item; with the owner
+            // not loaded, the friend's own row adds the entry.
+            var owner = _userFriendsCache.GetCacheItemOrNull(userId);
+            if (owner == null)
+            {
+                return;
+            }
+
             _userFriendsCache.AddFriend(friendUserId, new FriendCacheItem
                                            {
                                                TenantId = userId.TenantId,
                                                UserId = userId.UserId,
-                                               FriendUserName = eventData.Entity.FriendUserName,
-                                               FriendTenancyName = eventData.Entity.FriendTenancyName,
-                                               FriendProfilePictureId = eventData.Entity.FriendProfilePictureId,
+                                               FriendUserName = owner.UserName,
+                                               FriendTenancyName = owner.TenancyName,
+                                               FriendProfilePictureId = owner.ProfilePictureId,
                                                State = eventData.Entity.State
                                            });
         }
@@ -93,13 +102,15 @@ namespace Peltafen.Compliance.Friendships.Cache
                 State = eventData.Entity.State
             });
 
+            // The row names only the friend; the friend's entry for the owner keeps its own names.
+            var ownerEntry = _userFriendsCache.GetCacheItemOrNull(friendUserId)?.Friends.FirstOrDefault(f => f.TenantId == userId.TenantId && f.UserId == userId.UserId);
             _userFriendsCache.UpdateFriend(friendUserId, new FriendCacheItem
             {
                 TenantId = userId.TenantId,
                 UserId = userId.UserId,
-                FriendUserName = eventData.Entity.FriendUserName,
-                FriendTenancyName = eventData.Entity.FriendTenancyName,
-                FriendProfilePictureId = eventData.Entity.FriendProfilePictureId,
+                FriendUserName = ownerEntry?.FriendUserName,
+                FriendTenancyName = ownerEntry?.FriendTenancyName,
+                FriendProfilePictureId = ownerEntry?.FriendProfilePictureId,
                 State = eventData.Entity.State
             });
         }
