@@ -39,6 +39,8 @@ namespace Peltafen.Compliance.MultiTenancy
                             var adminUser = await UserManager.FindByIdAsync(tenant.CreatorUserId?.ToString());
                             if (adminUser?.EmailAddress != null)
                             {
+                                // The names below are set on a copy, so the saved user keeps its own.
+                                adminUser = new User { Id = adminUser.Id, TenantId = adminUser.TenantId, Name = adminUser.Name, EmailAddress = adminUser.EmailAddress };
                                 adminUser.Surname = "";
                                 if (adminUser.Name == null)
                                 {

@@ -33,8 +33,8 @@ namespace Abp.MailKit
         }
 
         /// <summary>
-        /// Connects with the configured host, port and SSL choice, then authenticates when a user
-        /// name is set.
+        /// Connects with the configured host, port and SSL choice, then authenticates unless default
+        /// credentials are to be used.
         /// </summary>
         protected virtual void ConfigureClient(SmtpClient client)
         {
@@ -43,7 +43,7 @@ namespace Abp.MailKit
                 _smtpEmailSenderConfiguration.Port,
                 GetSecureSocketOption());
 
-            if (string.IsNullOrEmpty(_smtpEmailSenderConfiguration.UserName))
+            if (_smtpEmailSenderConfiguration.UseDefaultCredentials)
             {
                 return;
             }

@@ -76,6 +76,7 @@ namespace Abp.Configuration
             using (_unitOfWorkManager.Current.SetTenantId(tenantId))
             {
                 var result = await action();
+                await _unitOfWorkManager.Current.SaveChangesAsync();
                 await uow.CompleteAsync();
                 return result;
             }

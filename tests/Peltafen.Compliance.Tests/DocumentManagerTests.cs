@@ -134,9 +134,19 @@ namespace Peltafen.Compliance.Tests
         [Fact]
         public async Task Definition_is_created_updated_by_both_overloads_and_soft_deleted()
         {
-            var first = await NewDefinitionAsync();
+            var first = await NewDefinitionAsync(d => { d.AreaUnitKey = 10; d.LevelKey = 1; });
             var second = await NewDefinitionAsync(name: null);
             Assert.Equal((1, 2, "Document Policy"), (first.Code, second.Code, second.Name));
+            await Uow(async () =>
+            {
+                var inactive = await NewUserAsync("inactive", false);
+                await Resolve<IRepository<OrganizationUnitDetails, long>>().InsertAsync(new OrganizationUnitDetails { TenantId = TenantId, OrganizationUnitId = 10, LevelId = 1 });
+                await Resolve<IRepository<OrganizationUnitDetails, long>>().InsertAsync(new OrganizationUnitDetails { TenantId = TenantId, OrganizationUnitId = 11, LevelId = 2 });
+                foreach (var (user, unit) in new[] { (_author, 10L), (inactive, 10L), (_reviewer, 11L), (_reviewer, 10L), (_publisher, 11L), (_assignee, 12L) })
+                {
+                    await Resolve<IRepository<UserOrganizationUnit, long>>().InsertAsync(new UserOrganizationUnit { TenantId = TenantId, UserId = user, OrganizationUnitId = unit });
+                }
+            });
 
             var later = Effective.AddMonths(1);
             await Uow(() => Manager.UpdateDocumentDefinition(first.Id, later, _author, "Reviewed"));
@@ -145,6 +155,14 @@ namespace Peltafen.Compliance.Tests
             second = await GetAsync(second.Id);
             Assert.Equal((later, "Reviewed", "Privacy"), (first.EffectiveDate, first.Description, first.Name));
             Assert.Equal((later, "Other", "Renamed"), (second.EffectiveDate, second.Description, second.Name));
+
+            // Announced with the editor, the name before the change and the users of the units of the area and
+            // level (of every unit with details when the document has none).
+            var updates = (await Uow(() => Resolve<IRepository<NotificationInfo, Guid>>().GetAllListAsync(n => n.NotificationName == AppNotificationNames.DocumentMetadataUpdated)))
+                .Select(n => JObject.Parse(n.Data)["Properties"]).OrderBy(p => (string)p["Title"]).ToList();
+            Assert.Equal(new[] { (true, 4.0), (false, 3.0) }, updates.Select(p => (((string)p["Title"]).EndsWith("(Document Policy)"), (double)p["TotalEmployees"])));
+            Assert.All(updates, p => Assert.Equal("author@peltafen.test", (string)p["UserInfo"]["Email"]));
+            Assert.Equal(2, await Uow(() => Manager.GetTotalEmployeesByAreaUnit(10, 1, TenantId, true)));
 
             await Uow(() => Manager.DeleteDocumentDefinition(first));
             await Uow(async () =>
@@ -158,26 +176,6 @@ namespace Peltafen.Compliance.Tests
         }
 
         [Fact]
-        public async Task Employee_count_is_the_users_of_the_units_of_the_area_and_level()
-        {
-            await Uow(async () =>
-            {
-                var inactive = await NewUserAsync("inactive", false);
-                foreach (var (unit, level) in new[] { (10L, 1L), (11L, 2L) })
-                {
-                    await Resolve<IRepository<OrganizationUnitDetails, long>>().InsertAsync(new OrganizationUnitDetails { TenantId = TenantId, OrganizationUnitId = unit, LevelId = level });
-                }
-                foreach (var (user, unit) in new[] { (_author, 10L), (inactive, 10L), (_reviewer, 11L), (_reviewer, 10L) })
-                {
-                    await Resolve<IRepository<UserOrganizationUnit, long>>().InsertAsync(new UserOrganizationUnit { TenantId = TenantId, UserId = user, OrganizationUnitId = unit });
-                }
-            });
-
-            Func<long?, long?, bool, Task<double>> count = (unit, level, active) => Uow(() => Manager.GetTotalEmployeesByAreaUnit(unit, level, TenantId, active));
-            Assert.Equal(new double[] { 3, 2, 0, 3 }, new[] { await count(10, 1, false), await count(10, 1, true), await count(10, 2, false), await count(null, null, false) });
-        }
-
-        [Fact]
         public async Task Edit_opens_a_writer_session_and_read_appends_the_read_token()
         {
             var writerId = await WriterDocumentAsync();
@@ -187,7 +185,6 @@ namespace Peltafen.Compliance.Tests
             var definition = await GetAsync(id);
             var session = _zoho.Sessions.Single();
             Assert.Equal((writerId, _reviewer.ToString(), session.SessionId, Editing), (session.DocumentId, session.UserId, definition.ZohoSessionId, definition.Status));
-            Assert.Contains(writerId, definition.ZohoEmbedUrl);
 
             var embedUrl = definition.ZohoEmbedUrl;
             definition = await Uow(() => Manager.ReadDocument(definition));

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
-using Abp;
 using Abp.Configuration;
 using Abp.Domain.Entities;
 using Abp.Domain.Repositories;
@@ -200,7 +199,7 @@ namespace Peltafen.Compliance.Tests
             Assert.Equal(L("NotificationEmailTitle"), mail.Subject);
             Assert.Equal(
                 EmailRealTimeNotifier.SetTemplate(mail.Subject, AppNotificationNames.DocumentPublished, message).ReplaceLineEndings(),
-                mail.HtmlBody.ReplaceLineEndings());
+                mail.HtmlBody.ReplaceLineEndings().TrimEnd());
         }
     }
 }

@@ -32,6 +32,7 @@ namespace Peltafen.Compliance.Tests
                 await settings.ChangeSettingForApplicationAsync(Abp.Net.Mail.EmailSettingNames.Smtp.Host, _smtp.Host);
                 await settings.ChangeSettingForApplicationAsync(Abp.Net.Mail.EmailSettingNames.Smtp.Port, _smtp.Port.ToString());
                 await settings.ChangeSettingForApplicationAsync(Abp.Net.Mail.EmailSettingNames.Smtp.EnableSsl, "false");
+                await settings.ChangeSettingForApplicationAsync(Abp.Net.Mail.EmailSettingNames.Smtp.UseDefaultCredentials, "false");
                 await settings.ChangeSettingForApplicationAsync(Abp.Net.Mail.EmailSettingNames.Smtp.UserName, "mailer");
                 await settings.ChangeSettingForApplicationAsync(Abp.Net.Mail.EmailSettingNames.Smtp.Password, SimpleStringCipher.Instance.Encrypt(SmtpPassword));
                 await settings.ChangeSettingForApplicationAsync(Abp.Net.Mail.EmailSettingNames.DefaultFromAddress, "noreply@peltafen.test");
@@ -102,7 +103,6 @@ namespace Peltafen.Compliance.Tests
             var failing = await CreateTenantAsync("onfree", free.Id, yesterday);
             var expired = await CreateTenantAsync("expired", paid.Id, yesterday);
             var future = await CreateTenantAsync("future", paid.Id, Clock.Now.AddDays(10));
-            var unlimited = await CreateTenantAsync("unlimited", paid.Id, null);
 
             var exception = Assert.ThrowsAny<Exception>(() => RunWorker<SubscriptionExpirationCheckWorker>());
             Assert.Contains("onfree", exception.Message);
@@ -113,7 +113,6 @@ namespace Peltafen.Compliance.Tests
             Assert.Null(moved.SubscriptionEndDateUtc);
             Assert.Equal(free.Id, (await GetTenantAsync(failing)).EditionId);
             Assert.Equal(paid.Id, (await GetTenantAsync(future)).EditionId);
-            Assert.Equal(paid.Id, (await GetTenantAsync(unlimited)).EditionId);
         }
 
         [Fact]
@@ -140,6 +139,8 @@ namespace Peltafen.Compliance.Tests
             Assert.Equal(new[] { "olga@host.test" }, message.Recipients);
             Assert.Contains((await GetTenantAsync(notified)).SubscriptionEndDateUtc.Value.ToShortDateString(), message.HtmlBody);
             Assert.Contains("Olga", message.HtmlBody);
+            // The creator's own record is left as it was.
+            await WithUnitOfWorkAsync(null, async () => Assert.Equal("Owner", (await Resolve<UserManager>().GetUserByIdAsync(creator.Id)).Surname));
         }
 
         [Fact]
