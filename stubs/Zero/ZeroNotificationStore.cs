@@ -273,33 +273,10 @@ namespace Abp.Notifications
             return query;
         }
 
-        private async Task InUnitOfWork(int? tenantId, Func<Task> action)
-        {
-            await InUnitOfWork(tenantId, async () =>
-            {
-                await action();
-                return true;
-            });
-        }
+        private Task InUnitOfWork(int? tenantId, Func<Task> action) =>
+            StoreUnitOfWork.RunAsync(_unitOfWorkManager, tenantId, false, action);
 
-        /// <summary>
-        /// Changes are saved before the tenant scope ends, so later calls in the caller's unit of
-        /// work find them.
-        /// </summary>
-        private async Task<T> InUnitOfWork<T>(int? tenantId, Func<Task<T>> action)
-        {
-            using (var uow = _unitOfWorkManager.Begin())
-            {
-                T result;
-                using (_unitOfWorkManager.Current.SetTenantId(tenantId))
-                {
-                    result = await action();
-                    await _unitOfWorkManager.Current.SaveChangesAsync();
-                }
-
-                await uow.CompleteAsync();
-                return result;
-            }
-        }
+        private Task<T> InUnitOfWork<T>(int? tenantId, Func<Task<T>> action) =>
+            StoreUnitOfWork.RunAsync(_unitOfWorkManager, tenantId, false, action);
     }
 }

@@ -70,17 +70,8 @@ namespace Abp.Configuration
 
         public void Update(SettingInfo setting) => Abp.Threading.AsyncHelper.RunSync(() => UpdateAsync(setting));
 
-        private async Task<T> InUnitOfWork<T>(int? tenantId, System.Func<Task<T>> action)
-        {
-            using (var uow = _unitOfWorkManager.Begin())
-            using (_unitOfWorkManager.Current.SetTenantId(tenantId))
-            {
-                var result = await action();
-                await _unitOfWorkManager.Current.SaveChangesAsync();
-                await uow.CompleteAsync();
-                return result;
-            }
-        }
+        private Task<T> InUnitOfWork<T>(int? tenantId, System.Func<Task<T>> action) =>
+            StoreUnitOfWork.RunAsync(_unitOfWorkManager, tenantId, false, action);
 
         private static SettingInfo ToInfo(Setting setting) => new SettingInfo(setting.TenantId, setting.UserId, setting.Name, setting.Value);
     }
@@ -139,5 +130,39 @@ namespace Abp.MultiTenancy
                 return item;
             }
         }
+    }
+}
+
+namespace Abp.Domain.Uow
+{
+    internal static class StoreUnitOfWork
+    {
+        /// <summary>
+        /// Runs a store call in a unit of work (joining the caller's) with the given tenant, or with
+        /// the tenant filter off when anyTenant is set. Changes are saved before the tenant scope
+        /// ends, so new rows keep that tenant and later calls in the caller's unit of work find them.
+        /// </summary>
+        public static async Task<T> RunAsync<T>(IUnitOfWorkManager unitOfWorkManager, int? tenantId, bool anyTenant, System.Func<Task<T>> action)
+        {
+            using (var uow = unitOfWorkManager.Begin())
+            {
+                T result;
+                using (anyTenant ? unitOfWorkManager.Current.DisableFilter(AbpDataFilters.MayHaveTenant) : unitOfWorkManager.Current.SetTenantId(tenantId))
+                {
+                    result = await action();
+                    await unitOfWorkManager.Current.SaveChangesAsync();
+                }
+
+                await uow.CompleteAsync();
+                return result;
+            }
+        }
+
+        public static Task RunAsync(IUnitOfWorkManager unitOfWorkManager, int? tenantId, bool anyTenant, System.Func<Task> action) =>
+            RunAsync(unitOfWorkManager, tenantId, anyTenant, async () =>
+            {
+                await action();
+                return true;
+            });
     }
 }

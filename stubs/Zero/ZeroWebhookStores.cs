@@ -28,22 +28,22 @@ namespace Abp.Webhooks
         /// Found by id whatever the tenant (the sender job runs without a session).
         /// </summary>
         public Task<WebhookSubscriptionInfo> GetAsync(Guid id) =>
-            WebhookUnitOfWork.RunAsync(_unitOfWorkManager, null, true, () => _webhookSubscriptionRepository.FirstOrDefaultAsync(id));
+            StoreUnitOfWork.RunAsync(_unitOfWorkManager, null, true, () => _webhookSubscriptionRepository.FirstOrDefaultAsync(id));
 
         public WebhookSubscriptionInfo Get(Guid id) => AsyncHelper.RunSync(() => GetAsync(id));
 
         public Task InsertAsync(WebhookSubscriptionInfo webhookSubscription) =>
-            WebhookUnitOfWork.RunAsync(_unitOfWorkManager, webhookSubscription.TenantId, false, () => _webhookSubscriptionRepository.InsertAsync(webhookSubscription));
+            StoreUnitOfWork.RunAsync(_unitOfWorkManager, webhookSubscription.TenantId, false, () => _webhookSubscriptionRepository.InsertAsync(webhookSubscription));
 
         public void Insert(WebhookSubscriptionInfo webhookSubscription) => AsyncHelper.RunSync(() => InsertAsync(webhookSubscription));
 
         public Task UpdateAsync(WebhookSubscriptionInfo webhookSubscription) =>
-            WebhookUnitOfWork.RunAsync(_unitOfWorkManager, webhookSubscription.TenantId, false, () => _webhookSubscriptionRepository.UpdateAsync(webhookSubscription));
+            StoreUnitOfWork.RunAsync(_unitOfWorkManager, webhookSubscription.TenantId, false, () => _webhookSubscriptionRepository.UpdateAsync(webhookSubscription));
 
         public void Update(WebhookSubscriptionInfo webhookSubscription) => AsyncHelper.RunSync(() => UpdateAsync(webhookSubscription));
 
         public Task DeleteAsync(Guid id) =>
-            WebhookUnitOfWork.RunAsync(_unitOfWorkManager, null, true, async () =>
+            StoreUnitOfWork.RunAsync(_unitOfWorkManager, null, true, async () =>
             {
                 var subscription = await _webhookSubscriptionRepository.FirstOrDefaultAsync(id);
                 if (subscription != null)
@@ -57,7 +57,7 @@ namespace Abp.Webhooks
         public void Delete(Guid id) => AsyncHelper.RunSync(() => DeleteAsync(id));
 
         public Task<List<WebhookSubscriptionInfo>> GetAllSubscriptionsAsync(int? tenantId) =>
-            WebhookUnitOfWork.RunAsync(_unitOfWorkManager, tenantId, false, () =>
+            StoreUnitOfWork.RunAsync(_unitOfWorkManager, tenantId, false, () =>
                 _webhookSubscriptionRepository.GetAllListAsync(s => s.TenantId == tenantId));
 
         public List<WebhookSubscriptionInfo> GetAllSubscriptions(int? tenantId) => AsyncHelper.RunSync(() => GetAllSubscriptionsAsync(tenantId));
@@ -66,28 +66,28 @@ namespace Abp.Webhooks
         /// Active subscriptions of the tenant whose webhook list (a JSON array of names) holds the name.
         /// </summary>
         public Task<List<WebhookSubscriptionInfo>> GetAllSubscriptionsAsync(int? tenantId, string webhookName) =>
-            WebhookUnitOfWork.RunAsync(_unitOfWorkManager, tenantId, false, () =>
+            StoreUnitOfWork.RunAsync(_unitOfWorkManager, tenantId, false, () =>
                 _webhookSubscriptionRepository.GetAllListAsync(s => s.TenantId == tenantId && s.IsActive && s.Webhooks.Contains("\"" + webhookName + "\"")));
 
         public List<WebhookSubscriptionInfo> GetAllSubscriptions(int? tenantId, string webhookName) =>
             AsyncHelper.RunSync(() => GetAllSubscriptionsAsync(tenantId, webhookName));
 
         public Task<List<WebhookSubscriptionInfo>> GetAllSubscriptionsOfTenantsAsync(int?[] tenantIds) =>
-            WebhookUnitOfWork.RunAsync(_unitOfWorkManager, null, true, () =>
+            StoreUnitOfWork.RunAsync(_unitOfWorkManager, null, true, () =>
                 _webhookSubscriptionRepository.GetAllListAsync(s => tenantIds.Contains(s.TenantId)));
 
         public List<WebhookSubscriptionInfo> GetAllSubscriptionsOfTenants(int?[] tenantIds) =>
             AsyncHelper.RunSync(() => GetAllSubscriptionsOfTenantsAsync(tenantIds));
 
         public Task<List<WebhookSubscriptionInfo>> GetAllSubscriptionsOfTenantsAsync(int?[] tenantIds, string webhookName) =>
-            WebhookUnitOfWork.RunAsync(_unitOfWorkManager, null, true, () =>
+            StoreUnitOfWork.RunAsync(_unitOfWorkManager, null, true, () =>
                 _webhookSubscriptionRepository.GetAllListAsync(s => tenantIds.Contains(s.TenantId) && s.IsActive && s.Webhooks.Contains("\"" + webhookName + "\"")));
 
         public List<WebhookSubscriptionInfo> GetAllSubscriptionsOfTenants(int?[] tenantIds, string webhookName) =>
             AsyncHelper.RunSync(() => GetAllSubscriptionsOfTenantsAsync(tenantIds, webhookName));
 
         public Task<bool> IsSubscribedAsync(int? tenantId, string webhookName) =>
-            WebhookUnitOfWork.RunAsync(_unitOfWorkManager, tenantId, false, async () =>
+            StoreUnitOfWork.RunAsync(_unitOfWorkManager, tenantId, false, async () =>
                 await _webhookSubscriptionRepository.CountAsync(s => s.TenantId == tenantId && s.IsActive && s.Webhooks.Contains("\"" + webhookName + "\"")) > 0);
 
         public bool IsSubscribed(int? tenantId, string webhookName) => AsyncHelper.RunSync(() => IsSubscribedAsync(tenantId, webhookName));
@@ -105,12 +105,12 @@ namespace Abp.Webhooks
         }
 
         public Task<Guid> InsertAndGetIdAsync(WebhookEvent webhookEvent) =>
-            WebhookUnitOfWork.RunAsync(_unitOfWorkManager, webhookEvent.TenantId, false, () => _webhookEventRepository.InsertAndGetIdAsync(webhookEvent));
+            StoreUnitOfWork.RunAsync(_unitOfWorkManager, webhookEvent.TenantId, false, () => _webhookEventRepository.InsertAndGetIdAsync(webhookEvent));
 
         public Guid InsertAndGetId(WebhookEvent webhookEvent) => AsyncHelper.RunSync(() => InsertAndGetIdAsync(webhookEvent));
 
         public Task<WebhookEvent> GetAsync(int? tenantId, Guid id) =>
-            WebhookUnitOfWork.RunAsync(_unitOfWorkManager, tenantId, false, () => _webhookEventRepository.FirstOrDefaultAsync(id));
+            StoreUnitOfWork.RunAsync(_unitOfWorkManager, tenantId, false, () => _webhookEventRepository.FirstOrDefaultAsync(id));
 
         public WebhookEvent Get(int? tenantId, Guid id) => AsyncHelper.RunSync(() => GetAsync(tenantId, id));
     }
@@ -130,7 +130,7 @@ namespace Abp.Webhooks
         /// Saved at once, so the generated id is the stored row's when the caller reads it.
         /// </summary>
         public Task InsertAsync(WebhookSendAttempt webhookSendAttempt) =>
-            WebhookUnitOfWork.RunAsync(_unitOfWorkManager, webhookSendAttempt.TenantId, false, async () =>
+            StoreUnitOfWork.RunAsync(_unitOfWorkManager, webhookSendAttempt.TenantId, false, async () =>
             {
                 await _webhookSendAttemptRepository.InsertAsync(webhookSendAttempt);
                 await _unitOfWorkManager.Current.SaveChangesAsync();
@@ -140,12 +140,12 @@ namespace Abp.Webhooks
         public void Insert(WebhookSendAttempt webhookSendAttempt) => AsyncHelper.RunSync(() => InsertAsync(webhookSendAttempt));
 
         public Task UpdateAsync(WebhookSendAttempt webhookSendAttempt) =>
-            WebhookUnitOfWork.RunAsync(_unitOfWorkManager, webhookSendAttempt.TenantId, false, () => _webhookSendAttemptRepository.UpdateAsync(webhookSendAttempt));
+            StoreUnitOfWork.RunAsync(_unitOfWorkManager, webhookSendAttempt.TenantId, false, () => _webhookSendAttemptRepository.UpdateAsync(webhookSendAttempt));
 
         public void Update(WebhookSendAttempt webhookSendAttempt) => AsyncHelper.RunSync(() => UpdateAsync(webhookSendAttempt));
 
         public Task DeleteAsync(WebhookSendAttempt webhookSendAttempt) =>
-            WebhookUnitOfWork.RunAsync(_unitOfWorkManager, webhookSendAttempt.TenantId, false, async () =>
+            StoreUnitOfWork.RunAsync(_unitOfWorkManager, webhookSendAttempt.TenantId, false, async () =>
             {
                 await _webhookSendAttemptRepository.DeleteAsync(webhookSendAttempt);
                 return true;
@@ -154,12 +154,12 @@ namespace Abp.Webhooks
         public void Delete(WebhookSendAttempt webhookSendAttempt) => AsyncHelper.RunSync(() => DeleteAsync(webhookSendAttempt));
 
         public Task<WebhookSendAttempt> GetAsync(int? tenantId, Guid id) =>
-            WebhookUnitOfWork.RunAsync(_unitOfWorkManager, tenantId, false, () => _webhookSendAttemptRepository.FirstOrDefaultAsync(id));
+            StoreUnitOfWork.RunAsync(_unitOfWorkManager, tenantId, false, () => _webhookSendAttemptRepository.FirstOrDefaultAsync(id));
 
         public WebhookSendAttempt Get(int? tenantId, Guid id) => AsyncHelper.RunSync(() => GetAsync(tenantId, id));
 
         public Task<int> GetSendAttemptCountAsync(int? tenantId, Guid webhookId, Guid webhookSubscriptionId) =>
-            WebhookUnitOfWork.RunAsync(_unitOfWorkManager, tenantId, false, () =>
+            StoreUnitOfWork.RunAsync(_unitOfWorkManager, tenantId, false, () =>
                 _webhookSendAttemptRepository.CountAsync(a => a.WebhookEventId == webhookId && a.WebhookSubscriptionId == webhookSubscriptionId));
 
         public int GetSendAttemptCount(int? tenantId, Guid webhookId, Guid webhookSubscriptionId) =>
@@ -169,7 +169,7 @@ namespace Abp.Webhooks
         /// True when the subscription's last searchCount attempts all failed (no 2xx answer).
         /// </summary>
         public Task<bool> HasXConsecutiveFailAsync(int? tenantId, Guid subscriptionId, int searchCount) =>
-            WebhookUnitOfWork.RunAsync(_unitOfWorkManager, tenantId, false, () =>
+            StoreUnitOfWork.RunAsync(_unitOfWorkManager, tenantId, false, () =>
             {
                 var lastAttempts = _webhookSendAttemptRepository.GetAll()
                     .Where(a => a.WebhookSubscriptionId == subscriptionId)
@@ -180,7 +180,7 @@ namespace Abp.Webhooks
             });
 
         public Task<IPagedResult<WebhookSendAttempt>> GetAllSendAttemptsBySubscriptionAsPagedListAsync(int? tenantId, Guid subscriptionId, int maxResultCount, int skipCount) =>
-            WebhookUnitOfWork.RunAsync(_unitOfWorkManager, tenantId, false, () =>
+            StoreUnitOfWork.RunAsync(_unitOfWorkManager, tenantId, false, () =>
             {
                 var query = _webhookSendAttemptRepository.GetAllIncluding(a => a.WebhookEvent)
                     .Where(a => a.WebhookSubscriptionId == subscriptionId);
@@ -193,7 +193,7 @@ namespace Abp.Webhooks
             AsyncHelper.RunSync(() => GetAllSendAttemptsBySubscriptionAsPagedListAsync(tenantId, subscriptionId, maxResultCount, skipCount));
 
         public Task<List<WebhookSendAttempt>> GetAllSendAttemptsByWebhookEventIdAsync(int? tenantId, Guid webhookEventId) =>
-            WebhookUnitOfWork.RunAsync(_unitOfWorkManager, tenantId, false, () =>
+            StoreUnitOfWork.RunAsync(_unitOfWorkManager, tenantId, false, () =>
                 Task.FromResult(_webhookSendAttemptRepository.GetAll()
                     .Where(a => a.WebhookEventId == webhookEventId)
                     .OrderByDescending(a => a.CreationTime)
@@ -204,30 +204,5 @@ namespace Abp.Webhooks
 
         private static bool IsSuccess(WebhookSendAttempt attempt) =>
             attempt.ResponseStatusCode.HasValue && (int)attempt.ResponseStatusCode.Value >= 200 && (int)attempt.ResponseStatusCode.Value < 300;
-    }
-
-    internal static class WebhookUnitOfWork
-    {
-        /// <summary>
-        /// Runs the action in a unit of work (joining the caller's) with the given tenant, or with the
-        /// tenant filter off when anyTenant is set.
-        /// </summary>
-        public static async Task<T> RunAsync<T>(IUnitOfWorkManager unitOfWorkManager, int? tenantId, bool anyTenant, Func<Task<T>> action)
-        {
-            using (var uow = unitOfWorkManager.Begin())
-            using (anyTenant ? unitOfWorkManager.Current.DisableFilter(AbpDataFilters.MayHaveTenant) : unitOfWorkManager.Current.SetTenantId(tenantId))
-            {
-                var result = await action();
-                await uow.CompleteAsync();
-                return result;
-            }
-        }
-
-        public static Task RunAsync(IUnitOfWorkManager unitOfWorkManager, int? tenantId, bool anyTenant, Func<Task> action) =>
-            RunAsync(unitOfWorkManager, tenantId, anyTenant, async () =>
-            {
-                await action();
-                return true;
-            });
     }
 }
