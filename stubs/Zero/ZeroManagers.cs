@@ -35,8 +35,6 @@ namespace Abp.MultiTenancy
             TenantRepository = tenantRepository;
         }
 
-        public IQueryable<TTenant> Tenants => TenantRepository.GetAll();
-
         public virtual async Task CreateAsync(TTenant tenant)
         {
             if (await TenantRepository.FirstOrDefaultAsync(t => t.TenancyName == tenant.TenancyName) != null)
@@ -76,10 +74,6 @@ namespace Abp.Application.Editions
         {
             EditionRepository = editionRepository;
         }
-
-        public IQueryable<Edition> Editions => EditionRepository.GetAll();
-
-        public virtual Task CreateAsync(Edition edition) => EditionRepository.InsertAsync(edition);
 
         public virtual Task<Edition> FindByIdAsync(int id) => EditionRepository.FirstOrDefaultAsync(id);
 

@@ -96,8 +96,6 @@ namespace Abp.MultiTenancy
     public interface ITenantCache
     {
         TenantCacheItem GetOrNull(int tenantId);
-
-        TenantCacheItem GetOrNull(string tenancyName);
     }
 
     public class TenantCache<TTenant, TUser> : ITenantCache, ITransientDependency
@@ -113,16 +111,12 @@ namespace Abp.MultiTenancy
             _unitOfWorkManager = unitOfWorkManager;
         }
 
-        public TenantCacheItem GetOrNull(int tenantId) => Query(t => t.Id == tenantId);
-
-        public TenantCacheItem GetOrNull(string tenancyName) => Query(t => t.TenancyName == tenancyName);
-
-        private TenantCacheItem Query(System.Linq.Expressions.Expression<System.Func<TTenant, bool>> predicate)
+        public TenantCacheItem GetOrNull(int tenantId)
         {
             using (var uow = _unitOfWorkManager.Begin())
             using (_unitOfWorkManager.Current.SetTenantId(null))
             {
-                var item = _tenantRepository.GetAll().Where(predicate).Select(t => new TenantCacheItem
+                var item = _tenantRepository.GetAll().Where(t => t.Id == tenantId).Select(t => new TenantCacheItem
                 {
                     Id = t.Id, TenancyName = t.TenancyName, Name = t.Name, IsActive = t.IsActive, EditionId = t.EditionId
                 }).FirstOrDefault();
