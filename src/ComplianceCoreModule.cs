@@ -119,7 +119,6 @@ namespace Peltafen.Compliance
             AppRoleConfig.Configure(Configuration.Modules.Zero().RoleManagement.StaticRoles);
 
             var workerManager = IocManager.Resolve<IBackgroundWorkerManager>();
-            workerManager.Add(IocManager.Resolve<MyBackgroundJobManager>());
             workerManager.Add(IocManager.Resolve<SubscriptionExpirationCheckWorker>());
             workerManager.Add(IocManager.Resolve<SubscriptionExpireEmailNotifierWorker>());
         }

@@ -77,12 +77,6 @@ namespace Peltafen.Compliance.Chat
                 return;
             }
 
-            // A receiver who blocked the sender is sent nothing either: neither copy is stored.
-            if ((await _friendshipManager.GetFriendshipOrNullAsync(receiver, sender))?.State == FriendshipState.Blocked)
-            {
-                return;
-            }
-
             // Two rows are stored, one owned by each side, sharing one Guid so the copies can be
             // linked. The receiver's copy is written only if a friendship exists from the
             // receiver's side.

@@ -1,3 +1,5 @@
+using System;
+using Azure.Identity;
 using Microsoft.Extensions.Configuration;
 
 namespace Peltafen.Compliance.Configuration
@@ -5,8 +7,8 @@ namespace Peltafen.Compliance.Configuration
     public partial class AppAzureKeyVaultConfigurer
     {
         /// <summary>
-        /// Adds the key vault only when "Configuration:AzureKeyVault:IsEnabled" is true. This build
-        /// references no key vault configuration provider, so an enabled vault adds no source.
+        /// Adds the key vault at "Configuration:AzureKeyVault:Url" only when
+        /// "Configuration:AzureKeyVault:IsEnabled" is true.
         /// </summary>
         public void Configure(IConfigurationBuilder builder, IConfigurationRoot config)
         {
@@ -15,6 +17,8 @@ namespace Peltafen.Compliance.Configuration
             {
                 return;
             }
+
+            builder.AddAzureKeyVault(new Uri(config["Configuration:AzureKeyVault:Url"]), new DefaultAzureCredential());
         }
     }
 }

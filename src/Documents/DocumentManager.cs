@@ -661,8 +661,6 @@ namespace Peltafen.Compliance.Documents
             {
                 if (item.Id > 0)
                 {
-                    // Answers must be loaded with the question; if they are not, Answers is null
-                    // and the next steps throw.
                     var existsQuestion = this._testRepository.GetAll().Include(p => p.Answers).Where(p => p.Id == item.Id).FirstOrDefault();
 
                     if (existsQuestion is not null)

@@ -2,6 +2,7 @@ using Abp.Authorization;
 using Abp.Configuration;
 using Microsoft.AspNetCore.Identity;
 using Microsoft.Extensions.DependencyInjection;
+using Peltafen.Compliance.Authentication.TwoFactor.Google;
 using Peltafen.Compliance.Authorization;
 using Peltafen.Compliance.Authorization.Roles;
 using Peltafen.Compliance.Authorization.Users;
@@ -38,7 +39,8 @@ namespace Peltafen.Compliance.Identity
                 .AddAbpUserClaimsPrincipalFactory<UserClaimsPrincipalFactory>()
                 .AddAbpLogInManager<LogInManager>()
                 .AddPermissionChecker<PermissionChecker>()
-                .AddDefaultTokenProviders();
+                .AddDefaultTokenProviders()
+                .AddTokenProvider<GoogleAuthenticatorProvider>(GoogleAuthenticatorProvider.Name);
         }
     }
 }

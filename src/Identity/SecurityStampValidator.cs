@@ -43,7 +43,8 @@ namespace Peltafen.Compliance.Identity
                         .Where(c => c.Type != AbpClaimTypes.UserId)
                         .Where(c => c.Type != ReplacedClaimTypes.UserName)
                         .Append(new Claim(AbpClaimTypes.UserId, currentPrincipal.FindFirst(ReplacedClaimTypes.UserDbId).Value))
-                        .Append(new Claim(ReplacedClaimTypes.UserName, currentPrincipal.FindFirst(AbpClaimTypes.UserName).Value))
+                        .Append(new Claim(ReplacedClaimTypes.UserName, currentPrincipal.FindFirst(AbpClaimTypes.UserName).Value)),
+                    currentPrincipal.Identity.AuthenticationType
                 )
             );
 

@@ -18,7 +18,6 @@ namespace Peltafen.Compliance.WebHooks
 
         public async Task PublishTestWebhook()
         {
-            // Sends no payload; subscribers receive only the event name.
             // An empty object: Abp's publisher, an application service, rejects a null data argument.
             await _webHookPublisher.PublishAsync(AppWebhookEvents.Test, new { });
         }

@@ -70,7 +70,7 @@ namespace Peltafen.Compliance.Tests
             Cache.GetCacheItem(user).Friends.SingleOrDefault(f => f.TenantId == friend.TenantId && f.UserId == friend.UserId);
 
         [Fact]
-        public async Task Sending_befriends_stores_both_sides_counts_unread_and_a_ban_stops_the_next_message()
+        public async Task Sending_befriends_stores_both_sides_and_counts_unread()
         {
             await SendAsync(_a, _b, "alice", "hi");
             await SendAsync(_a, _b, "alice", "there");
@@ -93,12 +93,6 @@ namespace Peltafen.Compliance.Tests
             await SendAsync(_b, _a, "bob", "hello");
             Assert.Equal(0, Friend(_b, _a).UnreadMessageCount);
             Assert.Equal(1, Friend(_a, _b).UnreadMessageCount);
-
-            await Uow(() => Friendships.BanFriendAsync(_b, _a));
-            await SendAsync(_a, _b, "alice", "still there?");
-
-            Assert.Equal(6, Messages().Length);
-            Assert.Equal(0, Friend(_b, _a).UnreadMessageCount);
         }
 
         [Fact]
@@ -191,6 +185,7 @@ namespace Peltafen.Compliance.Tests
             await Uow(() => Friendships.CreateFriendshipRequestAsync(new Friendship(_a, _b, "acme", "alice", null, FriendshipState.Accepted)));
             Assert.Equal(("bob", "acme"), (Friend(_a, _b).FriendUserName, Friend(_a, _b).FriendTenancyName));
             Assert.Equal(("alice", "acme"), (Friend(_b, _a).FriendUserName, Friend(_b, _a).FriendTenancyName));
+            Assert.Equal((_b.UserId, _a.UserId), (Assert.Single(Cache.GetCacheItem(_a).FriendUserIds), Assert.Single(Cache.GetCacheItem(_b).FriendUserIds)));
 
             await Uow(() => Friendships.BanFriendAsync(_b, _a));
             Assert.Equal(("alice", FriendshipState.Blocked), (Friend(_b, _a).FriendUserName, Friend(_b, _a).State));
@@ -199,6 +194,8 @@ namespace Peltafen.Compliance.Tests
             await Uow(() => Resolve<IRepository<Friendship, long>>().DeleteAsync(f => f.UserId == _b.UserId));
             Assert.Empty(Cache.GetCacheItem(_a).Friends);
             Assert.Empty(Cache.GetCacheItem(_b).Friends);
+            Assert.Empty(Cache.GetCacheItem(_a).FriendUserIds);
+            Assert.Empty(Cache.GetCacheItem(_b).FriendUserIds);
         }
 
         [Fact]

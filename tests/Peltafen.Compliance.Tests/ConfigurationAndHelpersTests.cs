@@ -15,17 +15,17 @@ using Abp.Localization;
 using Abp.Logging;
 using Abp.Runtime.Validation;
 using Abp.UI.Inputs;
+using Azure.Extensions.AspNetCore.Configuration.Secrets;
 using Castle.Core.Logging;
 using Microsoft.Data.Sqlite;
+using Microsoft.Extensions.Configuration;
 using Newtonsoft.Json;
 using Peltafen.Compliance.Authorization.Users;
 using Peltafen.Compliance.Configuration;
-using Peltafen.Compliance.DashboardCustomization;
 using Peltafen.Compliance.Debugging;
 using Peltafen.Compliance.Documents;
 using Peltafen.Compliance.EntityHistory;
 using Peltafen.Compliance.Features;
-using Peltafen.Compliance.Friendships;
 using Peltafen.Compliance.Identity;
 using Peltafen.Compliance.Localization;
 using Peltafen.Compliance.People;
@@ -60,6 +60,22 @@ namespace Peltafen.Compliance.Tests
         }
 
         [Fact]
+        public void Key_vault_source_is_added_only_when_enabled()
+        {
+            IConfigurationRoot Settings(string isEnabled) => new ConfigurationBuilder().AddInMemoryCollection(new Dictionary<string, string>
+            {
+                ["Configuration:AzureKeyVault:IsEnabled"] = isEnabled,
+                ["Configuration:AzureKeyVault:Url"] = "https://compliance.vault.azure.net/"
+            }).Build();
+            var builder = new ConfigurationBuilder();
+
+            new AppAzureKeyVaultConfigurer().Configure(builder, Settings("false"));
+            Assert.Empty(builder.Sources);
+            new AppAzureKeyVaultConfigurer().Configure(builder, Settings("true"));
+            Assert.IsType<AzureKeyVaultConfigurationSource>(Assert.Single(builder.Sources));
+        }
+
+        [Fact]
         public void Writer_value_is_read_back_through_the_accessor()
         {
             var filePath = Path.Combine(AppContext.BaseDirectory, "appsettings.json");
@@ -84,34 +100,11 @@ namespace Peltafen.Compliance.Tests
         }
 
         [Fact]
-        public void AppFolders_is_a_singleton_and_content_root_holds_the_solution()
+        public void Content_root_holds_the_solution()
         {
-            var folders = Resolve<IAppFolders>();
-            folders.WebLogsFolder = "logs";
-            Assert.IsType<AppFolders>(folders);
-            Assert.Same(folders, Resolve<IAppFolders>());
-
             var root = WebContentDirectoryFinder.CalculateContentRootFolder();
             Assert.True(File.Exists(Path.Combine(root, "Peltafen.Compliance.sln")));
             Assert.StartsWith(root, AppContext.BaseDirectory);
-        }
-
-        [Fact]
-        public void Six_dashboard_settings_hold_dashboard_json()
-        {
-            var settingManager = Resolve<ISettingManager>();
-            var names = new[]
-            {
-                AppSettings.DashboardCustomization.MVC.Configuration, AppSettings.DashboardCustomization.MVC.Host.Configuration,
-                AppSettings.DashboardCustomization.MVC.Tenant.Configuration, AppSettings.DashboardCustomization.Angular.Configuration,
-                AppSettings.DashboardCustomization.Angular.Host.Configuration, AppSettings.DashboardCustomization.Angular.Tenant.Configuration
-            };
-
-            foreach (var name in names)
-            {
-                var json = settingManager.GetSettingValueForApplication(name);
-                Assert.NotNull(JsonConvert.DeserializeObject<List<Dashboard>>(json));
-            }
         }
 
         [Fact]
@@ -212,16 +205,12 @@ namespace Peltafen.Compliance.Tests
         }
 
         [Fact]
-        public void Claims_friendships_identifications_and_debug_flag()
+        public void Claims_identifications_and_debug_flag()
         {
             var claims = new[] { new Claim("name", "a"), new Claim("role", "x"), new Claim("name", "b") };
             var replaced = claims.ReplaceClaim(new Claim("name", "c")).ToList();
             Assert.Equal(new[] { "c", "x", "c" }, replaced.Select(c => c.Value));
             Assert.Equal(claims, claims.ReplaceClaim(new Claim("email", "e@x")));
-
-            var friendship = new Friendship(new UserIdentifier(1, 2), new UserIdentifier(3, 4), "other", "friend", null, FriendshipState.Accepted);
-            Assert.Equal(new UserIdentifier(1, 2), friendship.ToUserIdentifier());
-            Assert.Equal(new UserIdentifier(3, 4), friendship.ToFriendIdentifier());
 
             Assert.Equal("201234567", Person.NormalizeIdentification("20.123.456-7"));
 

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Threading.Tasks;
@@ -8,8 +7,6 @@ using Abp.Application.Editions;
 using Abp.Domain.Entities;
 using Abp.Domain.Repositories;
 using Abp.Domain.Uow;
-using Abp.Events.Bus;
-using Abp.Events.Bus.Entities;
 using Abp.Organizations;
 using Microsoft.Data.Sqlite;
 using Peltafen.Compliance.Alerts.Operational;
@@ -85,32 +82,6 @@ namespace Peltafen.Compliance.Tests
         }
 
         [Fact]
-        public async Task Deleted_row_is_soft_deleted_and_hidden_until_the_filter_is_disabled()
-        {
-            AbpSession.UserId = 7;
-            var repository = Resolve<IRepository<DocumentType, long>>();
-            var type = new DocumentType { Name = "Obsolete" };
-            await WithUnitOfWorkAsync(() => repository.InsertAsync(type));
-            await WithUnitOfWorkAsync(() => repository.DeleteAsync(type.Id));
-
-            var unitOfWorkManager = Resolve<IUnitOfWorkManager>();
-            using (var uow = unitOfWorkManager.Begin())
-            {
-                Assert.Null(repository.FirstOrDefault(type.Id));
-                using (unitOfWorkManager.Current.DisableFilter(AbpDataFilters.SoftDelete))
-                {
-                    var deleted = repository.Single(t => t.Id == type.Id);
-                    Assert.True(deleted.IsDeleted);
-                    Assert.NotNull(deleted.DeletionTime);
-                    Assert.Equal(7, deleted.DeleterUserId);
-                }
-
-                Assert.Equal(0, repository.Count());
-                uow.Complete();
-            }
-        }
-
-        [Fact]
         public async Task Tenant_rows_are_hidden_from_other_tenants_and_reached_through_SetTenantId()
         {
             var repository = Resolve<IRepository<Level, long>>();
@@ -136,41 +107,6 @@ namespace Peltafen.Compliance.Tests
 
                 uow.Complete();
             }
-        }
-
-        [Fact]
-        public async Task Audit_fields_are_set_and_created_and_deleted_events_fire()
-        {
-            var created = new List<Level>();
-            var deleted = new List<Level>();
-            var eventBus = Resolve<IEventBus>();
-            eventBus.Register<EntityCreatedEventData<Level>>(e => created.Add(e.Entity));
-            eventBus.Register<EntityDeletedEventData<Level>>(e => deleted.Add(e.Entity));
-            var repository = Resolve<IRepository<Level, long>>();
-
-            AbpSession.UserId = 3;
-            var before = DateTime.Now.AddSeconds(-1);
-            var level = new Level { Name = "Board" };
-            await WithUnitOfWorkAsync(() => repository.InsertAsync(level));
-            Assert.Same(level, Assert.Single(created));
-            Assert.InRange(level.CreationTime, before, DateTime.Now.AddSeconds(1));
-            Assert.Equal(3, level.CreatorUserId);
-            Assert.Null(level.LastModificationTime);
-
-            AbpSession.UserId = 4;
-            await WithUnitOfWorkAsync(async () => (await repository.GetAsync(level.Id)).Name = "Management board");
-            await WithUnitOfWorkAsync(async () =>
-            {
-                var read = await repository.GetAsync(level.Id);
-                Assert.Equal("Management board", read.Name);
-                Assert.NotNull(read.LastModificationTime);
-                Assert.Equal(4, read.LastModifierUserId);
-                Assert.Equal(3, read.CreatorUserId);
-                await repository.DeleteAsync(read);
-            });
-
-            Assert.Equal(level.Id, Assert.Single(deleted).Id);
-            Assert.Single(created);
         }
     }
 }

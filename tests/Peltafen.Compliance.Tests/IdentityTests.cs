@@ -83,6 +83,7 @@ namespace Peltafen.Compliance.Tests
             Assert.Equal(user.Id.ToString(), recent.Principal.FindFirst(AbpClaimTypes.UserId).Value);
             Assert.Equal("ana", recent.Principal.FindFirst(ReplacedClaimTypes.UserName).Value);
             Assert.Equal("kept", recent.Principal.FindFirst("custom").Value);
+            Assert.True(recent.Principal.Identity.IsAuthenticated);
 
             var valid = Context(principal);
             await Resolve<Identity.SecurityStampValidator>().ValidateAsync(valid);
@@ -111,6 +112,7 @@ namespace Peltafen.Compliance.Tests
             var code = new Totp(Encoding.UTF8.GetBytes("ana-secret-key")).ComputeTotp();
             Assert.True(await provider.ValidateAsync("login", code, userManager, user));
             Assert.False(await provider.ValidateAsync("login", code == "000000" ? "111111" : "000000", userManager, user));
+            Assert.True(await userManager.VerifyTwoFactorTokenAsync(user, GoogleAuthenticatorProvider.Name, code));
 
             user.GoogleAuthenticatorKey = null;
             Assert.False(await provider.CanGenerateTwoFactorTokenAsync(userManager, user));

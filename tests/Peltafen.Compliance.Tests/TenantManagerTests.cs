@@ -6,6 +6,7 @@ using Abp.Authorization;
 using Abp.Configuration;
 using Abp.Domain.Repositories;
 using Abp.Domain.Uow;
+using Abp.Localization;
 using Abp.Runtime.Security;
 using Abp.Timing;
 using Abp.UI;
@@ -192,7 +193,9 @@ namespace Peltafen.Compliance.Tests
 
             var gateways = Resolve<IPaymentGatewayStore>().GetActiveGateways();
 
-            Assert.Equal("Stripe", Assert.Single(gateways).GatewayType);
+            var gateway = Assert.Single(gateways);
+            Assert.Equal("Stripe", gateway.GatewayType);
+            Assert.Equal(Resolve<ILocalizationManager>().GetString(ComplianceConsts.LocalizationSourceName, "Stripe"), gateway.Setting);
         }
     }
 }

@@ -92,6 +92,7 @@ namespace Peltafen.Compliance.Friendships.Cache
             }
 
             user.Friends.Add(friend);
+            user.FriendUserIds.Add(friend.UserId);
         }
 
         public void RemoveFriend(UserIdentifier userIdentifier, FriendCacheItem friend)
@@ -105,6 +106,7 @@ namespace Peltafen.Compliance.Friendships.Cache
 
             // Removes every entry matching tenant and user, so any duplicates are removed as well.
             user.Friends.RemoveAll(f => f.TenantId == friend.TenantId && f.UserId == friend.UserId);
+            user.FriendUserIds.RemoveAll(id => id == friend.UserId);
         }
 
         public void UpdateFriend(UserIdentifier userIdentifier, FriendCacheItem friend)
