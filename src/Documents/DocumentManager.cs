@@ -151,7 +151,7 @@ namespace Peltafen.Compliance.Documents
             using (CurrentUnitOfWork.SetTenantId(documentDefinition.TenantId))
             {
                 // Create notification for new update
-                User userObj = await GetUserBasic((int)documentDefinition.TenantId, userId);
+                User userObj = await GetUserBasic(documentDefinition.TenantId, userId);
                 UserInfo userInfo = new UserInfo(userObj.FullName, userObj.EmailAddress);
 
                 // The flag passed next is true when either LevelKey or AreaUnitKey is null,
@@ -171,8 +171,6 @@ namespace Peltafen.Compliance.Documents
                 documentDefinition.EffectiveDate = newEffectiveDate;
                 documentDefinition.Description = newDescription;
 
-                // The cast to int on TenantId above throws for a host-level definition whose
-                // TenantId is null.
                 return await _documentDefinitionRepository.UpdateAsync(documentDefinition);
             }
         }
@@ -186,7 +184,7 @@ namespace Peltafen.Compliance.Documents
             using (CurrentUnitOfWork.SetTenantId(documentDefinition.TenantId))
             {
                 // Create notification for new update
-                User userObj = await GetUserBasic((int)documentDefinition.TenantId, userId);
+                User userObj = await GetUserBasic(documentDefinition.TenantId, userId);
                 UserInfo userInfo = new UserInfo(userObj.FullName, userObj.EmailAddress);
 
                 double totalEmployees = await GetTotalEmployeesByAreaUnit(documentDefinition.AreaUnitKey, documentDefinition.LevelKey, documentDefinition.TenantId);
@@ -272,7 +270,7 @@ namespace Peltafen.Compliance.Documents
                 .ToList();
 
             // 4.- Notify the new document to publish to those users in document publisher profile
-            User userObj = await GetUserBasic((int)documentDefinition.TenantId, _abpSession.UserId.Value);
+            User userObj = await GetUserBasic(documentDefinition.TenantId, _abpSession.UserId.Value);
             UserInfo userInfo = new UserInfo(userObj.FullName, userObj.EmailAddress);
 
             // Calculate total number of employees for all users to notify
@@ -349,7 +347,7 @@ namespace Peltafen.Compliance.Documents
             if (userActionUserId == authorUserId)
             {
                 // 4.- Notify the new document to publish to those users in document publisher profile
-                User userObj = await GetUserBasic((int)documentDefinition.TenantId, _abpSession.UserId.Value);
+                User userObj = await GetUserBasic(documentDefinition.TenantId, _abpSession.UserId.Value);
                 UserInfo userInfo = new UserInfo(userObj.FullName, userObj.EmailAddress);
 
                 // Calculate total number of employees for all users to notify
@@ -411,7 +409,7 @@ namespace Peltafen.Compliance.Documents
             await UpdateDocDefinitionStatusAndRecordTransition(documentDefinition, DocumentDefinitionStatus.PendingApproval);
 
             // 4.- Notify the new document to publish to those users in document publisher profile
-            User userObj = await GetUserBasic((int)documentDefinition.TenantId, _abpSession.UserId.Value);
+            User userObj = await GetUserBasic(documentDefinition.TenantId, _abpSession.UserId.Value);
             UserInfo userInfo = new UserInfo(userObj.FullName, userObj.EmailAddress);
 
             // Calculate total number of employees for all users to notify
@@ -447,7 +445,7 @@ namespace Peltafen.Compliance.Documents
             await UpdateDocDefinitionStatusAndRecordTransition(documentDefinition, DocumentDefinitionStatus.PendingPublication);
 
             // 4.- Notify the new document to publish to those users in document publisher profile
-            User userObj = await GetUserBasic((int)documentDefinition.TenantId, _abpSession.UserId.Value);
+            User userObj = await GetUserBasic(documentDefinition.TenantId, _abpSession.UserId.Value);
             UserInfo userInfo = new UserInfo(userObj.FullName, userObj.EmailAddress);
 
             // Calculate total number of employees for all users to notify

@@ -23,6 +23,7 @@ using Peltafen.Compliance.MultiTenancy;
 using Peltafen.Compliance.OrganizationUnitEx;
 using Peltafen.Compliance.Parameterization.Geo;
 using Peltafen.Compliance.People;
+using Peltafen.Compliance.People.Customers;
 using Peltafen.Compliance.RiskMatrix.Operational;
 using Peltafen.Compliance.Storage;
 using Peltafen.Compliance.Workflows;
@@ -87,10 +88,23 @@ namespace Peltafen.Compliance.Tests
             var repository = Resolve<IRepository<Level, long>>();
             await WithUnitOfWorkAsync(1, () => repository.InsertAsync(new Level { Name = "Tenant one" }));
             await WithUnitOfWorkAsync(2, () => repository.InsertAsync(new Level { Name = "Tenant two" }));
+            var documents = Resolve<IRepository<CustomerDocument, long>>();
+            foreach (var tenant in new[] { 1, 2 })
+            {
+                var person = new Person { TenantId = tenant, Identification = "20-" + tenant, Name = "Ana", IdentificationType = new IdentificationType { TenantId = tenant, Name = "DNI" } };
+                await WithUnitOfWorkAsync(tenant, () => documents.InsertAsync(new CustomerDocument
+                {
+                    TenantId = tenant, Description = "Tenant " + tenant, Estado = DocumentState.Received,
+                    DocumentType = new Descriptive { TenantId = tenant, Description = "DNI", PartitionKey = "DocumentType" },
+                    Customer = new Customer { TenantId = tenant, Person = person }
+                }));
+            }
 
             await WithUnitOfWorkAsync(2, () =>
             {
                 Assert.Equal(new[] { "Tenant two" }, repository.GetAll().Select(l => l.Name).ToArray());
+                Assert.Equal(new[] { 2 }, Resolve<IRepository<Customer, long>>().GetAll().Select(c => c.TenantId).ToArray());
+                Assert.Equal(new[] { "Tenant 2" }, documents.GetAll().Select(d => d.Description).ToArray());
                 return Task.CompletedTask;
             });
 

@@ -98,16 +98,15 @@ namespace Peltafen.Compliance.Documents.Zoho
                 var request3 = new RestRequest(Method.POST);
                 request3.AddHeader("Content-Type", "application/json");
                 request3.AddHeader("Authorization", await AuthorizationAsync());
-                // Category and Company must be set, and both dates must have values, because
-                // .Value on an empty nullable throws InvalidOperationException.
+                // A missing category, company or date is sent as null or an empty text.
                 var recCreatorCode200 = "{  \"data\": {" +
                     "    \"Title_Document\": " + JsonStringValue(document.Title) + "," +
                     "    \"Attach\": " + JsonStringValue(saveUrl) + "," +
                     "    \"Characteristic_Title\": " + document1 + "," +
-                    "    \"Document_Category\": " + document.Category.Id + "," +
-                    "    \"Document_Company\": " + document.Company.Id + "," +
-                    "    \"General_ExpirationDate\": " + JsonStringValue(document.GeneralExpirationDate.Value.ToZohoDateString()) + "," +
-                    "    \"Publish_Date\": " + JsonStringValue(document.PublishDate.Value.ToZohoDateString()) + "," +
+                    "    \"Document_Category\": " + JsonConvert.SerializeObject(document.Category?.Id) + "," +
+                    "    \"Document_Company\": " + JsonConvert.SerializeObject(document.Company?.Id) + "," +
+                    "    \"General_ExpirationDate\": " + JsonStringValue(document.GeneralExpirationDate?.ToZohoDateString()) + "," +
+                    "    \"Publish_Date\": " + JsonStringValue(document.PublishDate?.ToZohoDateString()) + "," +
                     "    \"Status_Legal_Control\": " + ((int)document.GeneralStatus).ToString() +
                     "  }}";
 

@@ -19,13 +19,13 @@ namespace Peltafen.Compliance.People.Customers
     [MultiTenancySide(MultiTenancySides.Tenant)]
     [Table("Customer", Schema = "People")]
     [Index(nameof(PersonId), IsUnique = true, Name = "UK_Customer_1")]
-    public class Customer : FullAuditedEntity<long>
+    public class Customer : FullAuditedEntity<long>, IMustHaveTenant
     {
         [Required]
         public long PersonId {  get; set; }
         /// <summary>
-        /// Required on a value type adds no check, because zero is always present; the tenant must
-        /// be set explicitly.
+        /// Required on a value type adds no check, because zero is always present; outside a tenant
+        /// session the tenant must be set explicitly.
         /// </summary>
         [Required]
         public int TenantId { get; set; }

@@ -1,3 +1,4 @@
+using Abp.Domain.Entities;
 using Abp.Domain.Entities.Auditing;
 using System;
 using System.ComponentModel.DataAnnotations;
@@ -12,7 +13,7 @@ namespace Peltafen.Compliance.People.Customers
     /// filter.
     /// </summary>
     [Table("CustomerDocument", Schema = "People")]
-    public class CustomerDocument : FullAuditedEntity<long>
+    public class CustomerDocument : FullAuditedEntity<long>, IMustHaveTenant
     {
         [Required]
         public long CustomerId { get; set; }
