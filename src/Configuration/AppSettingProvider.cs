@@ -86,7 +86,7 @@ namespace Peltafen.Compliance.Configuration
                 new SettingDefinition(AppSettings.ExternalLoginSetting.Facebook_AppId, "",scopes: SettingScopes.Application | SettingScopes.Tenant , isVisibleToClients: false),
                 new SettingDefinition(AppSettings.ExternalLoginSetting.Facebook_AppSecret, "",scopes: SettingScopes.Application | SettingScopes.Tenant, isVisibleToClients: false),
                 new SettingDefinition(AppSettings.ExternalLoginSetting.Google_ClientId, "",scopes: SettingScopes.Application  | SettingScopes.Tenant, isVisibleToClients: true),
-                new SettingDefinition(AppSettings.ExternalLoginSetting.Google_ClientSecret, "",scopes: SettingScopes.Application | SettingScopes.Tenant , isVisibleToClients: true),
+                new SettingDefinition(AppSettings.ExternalLoginSetting.Google_ClientSecret, "",scopes: SettingScopes.Application | SettingScopes.Tenant , isVisibleToClients: false),
                 new SettingDefinition(AppSettings.ExternalLoginSetting.MicrosoftConsumerKey, "" , scopes: SettingScopes.Application | SettingScopes.Tenant , isVisibleToClients: false),
                 new SettingDefinition(AppSettings.ExternalLoginSetting.MicrosoftConsumerSecret, ""  ,  scopes: SettingScopes.Application | SettingScopes.Tenant , isVisibleToClients: false),
                 new SettingDefinition(AppSettings.ExternalLoginSetting.OpenId_Authority, ""),

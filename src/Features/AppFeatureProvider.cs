@@ -12,13 +12,13 @@ namespace Peltafen.Compliance.Features
         {
             Func<string, ILocalizableString> L = value => new LocalizableString(value, ComplianceConsts.LocalizationSourceName);
 
-            // Entered values must pass a numeric check from 1 to 1,000,000,000. The default is
-            // "0".
+            // Entered values must pass a numeric check from 0 to 1,000,000,000; the default "0"
+            // means no limit.
             var maxUserCountFeature = context.Create(
                 AppFeatures.MaxUserCount,
                 defaultValue: "0",
                 displayName: L("MaximumUserCount"),
-                inputType: new SingleLineStringInputType(new NumericValueValidator(1, 1000000000))
+                inputType: new SingleLineStringInputType(new NumericValueValidator(0, 1000000000))
             );
             // Keeps this limit off the pricing table.
             maxUserCountFeature.Attributes["IsVisibleOnPricingTable"] = false;

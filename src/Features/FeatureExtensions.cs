@@ -10,8 +10,8 @@ namespace Peltafen.Compliance.Features
     public static class FeatureExtensions
     {
         /// <summary>
-        /// Invalid values give an empty string. Selection inputs give the localized text, and any
-        /// other input returns the value unchanged.
+        /// Invalid values give an empty string. Selection inputs give the selected item's localized
+        /// display text, and any other input returns the value unchanged.
         /// </summary>
         public static string GetValueText(this Feature feature, string value, ILocalizationContext localizationContext)
         {
@@ -29,8 +29,7 @@ namespace Peltafen.Compliance.Features
                     return string.Empty;
                 }
 
-                // The item's Value is used as the localization key.
-                return localizationContext.LocalizationManager.GetSource(ComplianceConsts.LocalizationSourceName).GetString(selectedItem.Value);
+                return selectedItem.DisplayText.Localize(localizationContext);
             }
 
             return value;

@@ -15,6 +15,7 @@ namespace Peltafen.Compliance.MultiTenancy
         private readonly RoleManager _roleManager;
         private readonly EditionManager _editionManager;
         private readonly IEnumerable<IHostDataSyncronizationService> _hostDataSyncronizationServices;
+        private readonly IUserEmailer _userEmailer;
 
         public UserManager UserManager { get; set; }
 
@@ -25,7 +26,8 @@ namespace Peltafen.Compliance.MultiTenancy
             EditionManager editionManager,
             IRepository<SubscribableEdition> editionRepository,
             ICacheManager cacheManager,
-            IIocResolver iocResolver)
+            IIocResolver iocResolver,
+            IUserEmailer userEmailer)
             : base(tenantRepository)
         {
             _unitOfWorkManager = unitOfWorkManager;
@@ -34,6 +36,7 @@ namespace Peltafen.Compliance.MultiTenancy
             _editionRepository = editionRepository;
             _cacheManager = cacheManager;
             _hostDataSyncronizationServices = iocResolver.ResolveAll<IHostDataSyncronizationService>();
+            _userEmailer = userEmailer;
         }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Security.Cryptography;
 using System.Threading.Tasks;
 using Abp.Authorization;
 using Abp.Authorization.Roles;
@@ -99,14 +100,15 @@ namespace Peltafen.Compliance.MultiTenancy
 				//Create admin user for the tenant
 				var adminUser = User.CreateTenantAdminUser(tenant.Id, adminEmailAddress);
 
-				//Configure Custom Password
-				if (!adminPassword.IsNullOrWhiteSpace())
-					adminUser.Password = UserManager.PasswordHasher.HashPassword(adminUser, adminPassword);
+				//Configure Custom Password, or a random one when none is given
+				if (adminPassword.IsNullOrWhiteSpace())
+					adminPassword = RandomNumberGenerator.GetHexString(16);
+				adminUser.Password = UserManager.PasswordHasher.HashPassword(adminUser, adminPassword);
 
 				//Configure Login & Password
 				adminUser.UserName = adminEmailAddress;
 				adminUser.ShouldChangePasswordOnNextLogin = shouldChangePasswordOnNextLogin;
-				adminUser.IsEmailConfirmed = true;
+				adminUser.IsEmailConfirmed = !sendActivationEmail;
 				adminUser.IsLockoutEnabled = false; 
 				adminUser.IsTwoFactorEnabled = false;
 				// The admin user's Name is the tenant's display name, and UserName is the e-mail
@@ -130,6 +132,13 @@ namespace Peltafen.Compliance.MultiTenancy
 					// Services run in descending Priority order, still inside the open unit of
 					// work.
 					await syncronizationService.OnNewTenantCreatedAsync(tenant);
+				}
+
+				//Send the activation e-mail with the admin's password
+				if (sendActivationEmail)
+				{
+					adminUser.SetNewEmailConfirmationCode();
+					await _userEmailer.SendEmailActivationLinkAsync(adminUser, emailActivationLink, adminPassword);
 				}
 				}
 				

@@ -14,14 +14,14 @@ namespace Peltafen.Compliance.Security
     {
         public async Task<PasswordComplexitySetting> GetSettingsAsync()
         {
-            // Every rule is off and the minimum length is zero, so any password, including an
-            // empty one, passes.
+            // The rules of Identity's default password options, which the user manager validates
+            // with: a digit, a lower and an upper case letter, a symbol and at least six characters.
             var setting = new PasswordComplexitySetting();
-            setting.RequireDigit = false;
-            setting.RequireLowercase = false;
-            setting.RequireNonAlphanumeric = false;
-            setting.RequireUppercase = false;
-            setting.RequiredLength = 0;
+            setting.RequireDigit = true;
+            setting.RequireLowercase = true;
+            setting.RequireNonAlphanumeric = true;
+            setting.RequireUppercase = true;
+            setting.RequiredLength = 6;
             return setting;
         }
     }

@@ -49,6 +49,9 @@ namespace Abp.Authorization.Users
 
         public virtual bool IsEmailConfirmed { get; set; }
 
+        [StringLength(328)]
+        public virtual string EmailConfirmationCode { get; set; }
+
         public virtual bool IsTwoFactorEnabled { get; set; }
 
         public virtual bool IsLockoutEnabled { get; set; }
@@ -70,6 +73,8 @@ namespace Abp.Authorization.Users
             NormalizedUserName = UserName?.ToUpperInvariant();
             NormalizedEmailAddress = EmailAddress?.ToUpperInvariant();
         }
+
+        public virtual void SetNewEmailConfirmationCode() => EmailConfirmationCode = Guid.NewGuid().ToString("N");
     }
 
     public abstract class AbpUser<TUser> : AbpUserBase where TUser : AbpUser<TUser>

@@ -132,14 +132,15 @@ namespace Peltafen.Compliance.Tests
             var maxUserCount = Resolve<IFeatureManager>().Get(AppFeatures.MaxUserCount);
             Assert.Equal(string.Empty, maxUserCount.GetValueText("not a number", localizationContext));
             Assert.Equal("25", maxUserCount.GetValueText("25", localizationContext));
+            Assert.Equal("0", maxUserCount.GetValueText(maxUserCount.DefaultValue, localizationContext));
 
-            var combo = new Feature("Issue13.Combo", "Dashboard", inputType: new ComboboxInputType(
-                new StaticLocalizableComboboxItemSource(new LocalizableComboboxItem("Dashboard", new FixedLocalizableString("d")))));
+            var combo = new Feature("Issue13.Combo", "dash", inputType: new ComboboxInputType(
+                new StaticLocalizableComboboxItemSource(new LocalizableComboboxItem("dash", new LocalizableString("Dashboard", ComplianceConsts.LocalizationSourceName)))));
             var previous = CultureInfo.CurrentUICulture;
             try
             {
                 CultureInfo.CurrentUICulture = new CultureInfo("es");
-                Assert.Equal("Panel", combo.GetValueText("Dashboard", localizationContext));
+                Assert.Equal("Panel", combo.GetValueText("dash", localizationContext));
                 Assert.Equal(string.Empty, combo.GetValueText("NotAnItem", localizationContext));
             }
             finally

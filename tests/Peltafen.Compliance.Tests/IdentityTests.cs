@@ -16,6 +16,7 @@ using Peltafen.Compliance.Authentication.TwoFactor.Google;
 using Peltafen.Compliance.Authorization;
 using Peltafen.Compliance.Authorization.Users;
 using Peltafen.Compliance.Identity;
+using Peltafen.Compliance.Security;
 using Xunit;
 
 namespace Peltafen.Compliance.Tests
@@ -34,7 +35,7 @@ namespace Peltafen.Compliance.Tests
         }
 
         [Fact]
-        public void Registered_identity_services_are_the_applications()
+        public async Task Registered_identity_services_are_the_applications()
         {
             Assert.IsType<UserManager>(Resolve<UserManager<User>>());
             Assert.IsType<SignInManager>(Resolve<SignInManager<User>>());
@@ -46,6 +47,12 @@ namespace Peltafen.Compliance.Tests
             var options = Resolve<IOptions<IdentityOptions>>().Value;
             Assert.True(options.User.RequireUniqueEmail);
             Assert.Equal(AppConsts.UserIdentifier, options.ClaimsIdentity.UserNameClaimType);
+
+            // The complexity rules given out are the ones the user manager validates with.
+            var rules = await Resolve<IPasswordComplexitySettingStore>().GetSettingsAsync();
+            var password = options.Password;
+            Assert.Equal((password.RequireDigit, password.RequireLowercase, password.RequireNonAlphanumeric, password.RequireUppercase, password.RequiredLength),
+                (rules.RequireDigit, rules.RequireLowercase, rules.RequireNonAlphanumeric, rules.RequireUppercase, rules.RequiredLength));
         }
 
         [Fact]

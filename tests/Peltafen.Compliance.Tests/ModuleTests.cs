@@ -2,6 +2,7 @@ using Abp.Application.Features;
 using Abp.Authorization;
 using Abp.Configuration;
 using Abp.Configuration.Startup;
+using Abp.Dependency;
 using Abp.Zero.Configuration;
 using Peltafen.Compliance.Authorization;
 using Peltafen.Compliance.Authorization.Roles;
@@ -29,8 +30,12 @@ namespace Peltafen.Compliance.Tests
             Assert.NotNull(features.Get(AppFeatures.MaxUserCount));
             Assert.NotNull(features.Get(AppFeatures.ChatFeature));
 
-            var setting = Resolve<ISettingDefinitionManager>().GetSettingDefinition(AppSettings.Appearance.DefaultHomeRecordReturnMonth);
-            Assert.Equal("10", setting.DefaultValue);
+            var settings = Resolve<ISettingDefinitionManager>();
+            Assert.Equal("10", settings.GetSettingDefinition(AppSettings.Appearance.DefaultHomeRecordReturnMonth).DefaultValue);
+            using (var scope = LocalIocManager.CreateScope())
+            {
+                Assert.DoesNotContain(settings.GetAllSettingDefinitions(), s => (s.Name.EndsWith("Secret") || s.Name.EndsWith("Password")) && s.ClientVisibilityProvider.CheckVisible(scope).Result);
+            }
 
             var staticRoles = Resolve<IAbpStartupConfiguration>().Modules.Zero().RoleManagement.StaticRoles;
             Assert.Contains(staticRoles, r => r.RoleName == StaticRoleNames.Tenants.Admin && r.Side == Abp.MultiTenancy.MultiTenancySides.Tenant);

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Abp.Authorization;
 using Abp.Configuration;
@@ -19,6 +20,7 @@ using Peltafen.Compliance.Editions;
 using Peltafen.Compliance.MultiTenancy;
 using Peltafen.Compliance.MultiTenancy.Payments;
 using Peltafen.Compliance.OrganizationUnitEx;
+using Peltafen.Compliance.Stubs.Smtp;
 using Xunit;
 
 namespace Peltafen.Compliance.Tests
@@ -75,6 +77,34 @@ namespace Peltafen.Compliance.Tests
 
             var blankTenantId = await CreateTenantAsync("blank", "boss@blank.test");
             await WithUnitOfWorkAsync(async () => Assert.Null((await Resolve<TenantManager>().GetByIdAsync(blankTenantId)).ConnectionString));
+        }
+
+        [Fact]
+        public async Task Activation_mail_carries_the_confirmation_link_and_the_generated_password()
+        {
+            using var smtp = new SmtpReceiver();
+            await WithUnitOfWorkAsync(null, async () =>
+            {
+                var settings = Resolve<ISettingManager>();
+                await settings.ChangeSettingForApplicationAsync(Abp.Net.Mail.EmailSettingNames.Smtp.Host, smtp.Host);
+                await settings.ChangeSettingForApplicationAsync(Abp.Net.Mail.EmailSettingNames.Smtp.Port, smtp.Port.ToString());
+                await settings.ChangeSettingForApplicationAsync(Abp.Net.Mail.EmailSettingNames.Smtp.EnableSsl, "false");
+                await settings.ChangeSettingForApplicationAsync(Abp.Net.Mail.EmailSettingNames.DefaultFromAddress, "noreply@peltafen.test");
+            });
+
+            var tenantId = await Resolve<TenantManager>().CreateWithAdminUserAsync("mailed", "Mailed Inc", " ", "boss@mailed.test", "",
+                true, null, false, true, null, false, "https://app.test/confirm");
+
+            var mail = Assert.Single(smtp.Messages);
+            Assert.Equal(new[] { "boss@mailed.test" }, mail.Recipients);
+            await WithUnitOfWorkAsync(tenantId, async () =>
+            {
+                var userManager = Resolve<UserManager>();
+                var admin = await userManager.FindByEmailAsync("boss@mailed.test");
+                Assert.False(admin.IsEmailConfirmed);
+                Assert.Contains($"https://app.test/confirm?userId={admin.Id}&amp;tenantId={tenantId}&amp;confirmationCode={admin.EmailConfirmationCode}", mail.HtmlBody);
+                Assert.True(await userManager.CheckPasswordAsync(admin, Regex.Match(mail.HtmlBody, "password (\\w+) ").Groups[1].Value));
+            });
         }
 
         [Fact]

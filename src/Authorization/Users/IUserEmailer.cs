@@ -1,3 +1,5 @@
+using System.Threading.Tasks;
+
 namespace Peltafen.Compliance.Authorization.Users
 {
     /// <summary>
@@ -5,5 +7,6 @@ namespace Peltafen.Compliance.Authorization.Users
     /// </summary>
     public interface IUserEmailer
     {
+        Task SendEmailActivationLinkAsync(User user, string link, string plainPassword);
     }
 }
