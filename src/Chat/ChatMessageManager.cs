@@ -99,11 +99,14 @@ namespace Peltafen.Compliance.Chat
         public virtual int GetUnreadMessageCount(UserIdentifier sender, UserIdentifier receiver)
         {
             // Both user id and tenant id are matched, so equal user ids in different tenants are
-            // not counted together.
-            return _chatMessageRepository.Count(cm => cm.TargetUserId == receiver.UserId
+            // not counted together. A sent message is read once the receiver has replied after it.
+            var messages = _chatMessageRepository.GetAll().Where(cm => cm.TargetUserId == receiver.UserId
                                                     && cm.TargetTenantId == receiver.TenantId
                                                     && cm.UserId == sender.UserId
                                                     && cm.TenantId == sender.TenantId);
+            var lastReplyId = messages.Where(cm => cm.Side == ChatSide.Receiver).Max(cm => (long?)cm.Id) ?? 0;
+
+            return messages.Count(cm => cm.Side == ChatSide.Sender && cm.Id > lastReplyId);
         }
 
         /// <summary>

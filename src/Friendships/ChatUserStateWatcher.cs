@@ -18,9 +18,9 @@ namespace Peltafen.Compliance.Friendships
         {
             var allList = new List<IOnlineClient>();
 
-            // Reading UserId.Value throws for any online client that has no user id.
+            // Online clients with no user id are no one's friends.
             var friendUserClients = AsyncHelper.RunSync(() => _onlineClientManager.GetAllClientsAsync())
-                    .Where(friend => friendListCacheItem.FriendUserIds.Contains(friend.UserId.Value))
+                    .Where(friend => friend.UserId.HasValue && friendListCacheItem.FriendUserIds.Contains(friend.UserId.Value))
                     .ToList();
 
             allList.AddRange(friendUserClients);
@@ -47,12 +47,11 @@ namespace Peltafen.Compliance.Friendships
             {
                 await this._userFriendsCache.UpdateCacheAsync(user, cache =>
                 {
-                    // Each listed user's FriendUserIds is replaced by the ids of all online
-                    // clients that carry a user id, one entry per connection.
+                    // Each listed user's FriendUserIds is rebuilt from its own friends, once each.
                     cache.FriendUserIds.Clear();
-                    cache.FriendUserIds.AddRange(allGroupClients
-                        .Where(c => c.UserId.HasValue)
-                        .Select(c => c.UserId.GetValueOrDefault()));
+                    cache.FriendUserIds.AddRange(cache.Friends
+                        .Select(f => f.UserId)
+                        .Distinct());
                 });
             }
         }

@@ -93,6 +93,7 @@ namespace Peltafen.Compliance.Tests
             await SendAsync(_b, _a, "bob", "hello");
             Assert.Equal(0, Friend(_b, _a).UnreadMessageCount);
             Assert.Equal(1, Friend(_a, _b).UnreadMessageCount);
+            Assert.Equal((0, 1), (Chat.GetUnreadMessageCount(_a, _b), Chat.GetUnreadMessageCount(_b, _a)));
         }
 
         [Fact]
@@ -205,19 +206,23 @@ namespace Peltafen.Compliance.Tests
             var clients = Resolve<IOnlineClientManager<ChatChannel>>();
             await clients.AddAsync(new OnlineClient("a-1", "127.0.0.1", _tenantId, _a.UserId));
             await clients.AddAsync(new OnlineClient("b-1", "127.0.0.1", _tenantId, _b.UserId));
+            // A second tab of alice, a stranger and an anonymous visitor are online too.
+            await clients.AddAsync(new OnlineClient("a-2", "127.0.0.1", _tenantId, _a.UserId));
+            await clients.AddAsync(new OnlineClient("c-1", "127.0.0.1", _tenantId, (await NewUserAsync("carol")).UserId));
+            await clients.AddAsync(new OnlineClient("anonymous", "127.0.0.1", _tenantId, null));
             var friendIdsOfB = Cache.GetCacheItem(_b).FriendUserIds;
             Assert.Equal(new[] { _a.UserId }, friendIdsOfB.ToArray());
+            friendIdsOfB.Add(-1); // a stale id the refresh drops
 
             Resolve<ChatUserStateWatcher>().Initialize();
 
-            var expected = new[] { _a.UserId, _b.UserId };
             var watch = Stopwatch.StartNew();
-            while (!friendIdsOfB.ToArray().OrderBy(id => id).SequenceEqual(expected) && watch.ElapsedMilliseconds < 5000)
+            while (friendIdsOfB.Contains(-1) && watch.ElapsedMilliseconds < 5000)
             {
                 await Task.Delay(20);
             }
 
-            Assert.Equal(expected, friendIdsOfB.ToArray().OrderBy(id => id));
+            Assert.Equal(new[] { _a.UserId }, friendIdsOfB.ToArray());
             Assert.Equal(new[] { _b.UserId }, Cache.GetCacheItem(_a).FriendUserIds.ToArray());
         }
     }
