@@ -148,12 +148,16 @@ namespace Peltafen.Compliance
                 {
                     try
                     {
-                        var executeMethod = jobWrapper.Object.GetType().GetMethod("ExecuteAsync");
-                        // Args are read back as the type of ExecuteAsync's first parameter,
+                        // Asynchronous jobs have ExecuteAsync, synchronous ones Execute.
+                        var executeMethod = jobWrapper.Object.GetType().GetMethod("ExecuteAsync") ?? jobWrapper.Object.GetType().GetMethod("Execute");
+                        // Args are read back as the type of the execute method's first parameter,
                         // matching the JSON written at enqueue.
                         var args = JsonConvert.DeserializeObject(jobInfo.JobArgs, executeMethod.GetParameters()[0].ParameterType);
 
-                        await (Task)executeMethod.Invoke(jobWrapper.Object, new[] { args });
+                        if (executeMethod.Invoke(jobWrapper.Object, new[] { args }) is Task task)
+                        {
+                            await task;
+                        }
 
                         // A job that succeeds is deleted, so there is no completed state left in
                         // the store.

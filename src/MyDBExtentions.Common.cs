@@ -29,14 +29,16 @@ namespace Peltafen.Compliance
                 commandLogMessage.AppendLine($"{param.ParameterName}: {param.Value} [{param.DbType}, Direction = {param.Direction}]");
             }
 
-            // Fatal goes to standard error instead of the logger; Error and any other severity
-            // write nothing.
+            // Fatal goes to standard error instead of the logger; any other severity writes
+            // nothing.
             if (severity == LogSeverity.Warn)
                 logger.Warn(message + ":" + commandLogMessage.ToString());
             else if (severity == LogSeverity.Info)
                 logger.Info(message + ":" + commandLogMessage.ToString());
             else if (severity == LogSeverity.Debug)
                 logger.Debug(message + ":" + commandLogMessage.ToString());
+            else if (severity == LogSeverity.Error)
+                logger.Error(message + ":" + commandLogMessage.ToString());
             else if (severity == LogSeverity.Fatal)
                 Console.Error.WriteLine(message + ":" + commandLogMessage.ToString());
         }

@@ -5,8 +5,9 @@ namespace Peltafen.Compliance.Json
     public class OptOutJsonConverterFactory : JsonConverterFactoryDecorator
     {
         /// <summary>
-        /// Claims every type; converter creation is inherited unchanged from the base factory.
+        /// Opts out of every type, so the serializer's own converters apply; the base factory
+        /// creates no converter.
         /// </summary>
-        public override bool CanConvert(Type typeToConvert) => true;
+        public override bool CanConvert(Type typeToConvert) => false;
     }
 }

@@ -8,6 +8,7 @@ public static class AppNotificationNames
     public const string SimpleMessage = "App.SimpleMessage";
     public const string WelcomeToTheApplication = "App.WelcomeToTheApplication";
     public const string NewUserRegistered = "App.NewUserRegistered";
+    public const string UserDeleted = "App.UserDeleted";
     public const string NewTenantRegistered = "App.NewTenantRegistered";
     public const string GdprDataPrepared = "App.GdprDataPrepared";
     public const string DownloadInvalidImportUsers = "App.DownloadInvalidImportUsers";

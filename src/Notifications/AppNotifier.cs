@@ -64,7 +64,7 @@ public class AppNotifier : ComplianceDomainServiceBase, IAppNotifier
     public async Task UserDeletedAsync(User userDeleted, User user)
     {
         await _notificationPublisher.PublishAsync(
-            AppNotificationNames.NewUserRegistered,
+            AppNotificationNames.UserDeleted,
             new MessageNotificationData(
                 L("UserDeletedNotificationMessage", user.UserName, userDeleted.UserName)),
             severity: NotificationSeverity.Info,

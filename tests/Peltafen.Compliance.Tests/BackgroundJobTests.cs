@@ -21,6 +21,11 @@ namespace Peltafen.Compliance.Tests
         }
     }
 
+    public class RecordingSyncJob : BackgroundJob<string>, ITransientDependency
+    {
+        public override void Execute(string args) => RecordingJob.Received.Add(args);
+    }
+
     public class FailingJob : AsyncBackgroundJob<string>, ITransientDependency
     {
         public override Task ExecuteAsync(string args) => throw new InvalidOperationException(args);
@@ -31,6 +36,7 @@ namespace Peltafen.Compliance.Tests
         public BackgroundJobTests()
         {
             LocalIocManager.Register<RecordingJob>(DependencyLifeStyle.Transient);
+            LocalIocManager.Register<RecordingSyncJob>(DependencyLifeStyle.Transient);
             LocalIocManager.Register<FailingJob>(DependencyLifeStyle.Transient);
         }
 
@@ -50,11 +56,14 @@ namespace Peltafen.Compliance.Tests
             var id = await manager.EnqueueAsync<RecordingJob, string>(argument, BackgroundJobPriority.High);
             Assert.Equal(BackgroundJobPriority.High, (await GetJobAsync(id)).Priority);
             Assert.Equal("\"" + argument + "\"", (await GetJobAsync(id)).JobArgs);
+            var syncId = await manager.EnqueueAsync<RecordingSyncJob, string>(argument + "-sync");
 
             await PollAsync();
 
             Assert.Contains(argument, RecordingJob.Received);
+            Assert.Contains(argument + "-sync", RecordingJob.Received);
             Assert.Null(await GetJobAsync(id));
+            Assert.Null(await GetJobAsync(syncId));
         }
 
         [Fact]

@@ -27,6 +27,7 @@ using Peltafen.Compliance.Documents;
 using Peltafen.Compliance.EntityHistory;
 using Peltafen.Compliance.Features;
 using Peltafen.Compliance.Identity;
+using Peltafen.Compliance.Json;
 using Peltafen.Compliance.Localization;
 using Peltafen.Compliance.People;
 using Peltafen.Compliance.Web;
@@ -150,7 +151,7 @@ namespace Peltafen.Compliance.Tests
         }
 
         [Fact]
-        public void Culture_helper_and_timespan_converter()
+        public void Culture_helper_and_json_converters()
         {
             Assert.Equal("es-AR", CultureHelper.GetCultureInfoByChecking("es-AR").Name);
             var previous = CultureInfo.CurrentUICulture;
@@ -171,6 +172,9 @@ namespace Peltafen.Compliance.Tests
             var json = JsonConvert.SerializeObject(span, converter);
             Assert.StartsWith("\"", json);
             Assert.Equal(span, JsonConvert.DeserializeObject<TimeSpan>(json, converter));
+
+            var options = new System.Text.Json.JsonSerializerOptions { Converters = { new OptOutJsonConverterFactory() } };
+            Assert.Equal("{\"A\":1}", System.Text.Json.JsonSerializer.Serialize(new { A = 1 }, options));
         }
 
         [Fact]
@@ -184,7 +188,7 @@ namespace Peltafen.Compliance.Tests
             logger.WriteCommand(command, "info", LogSeverity.Info);
             logger.WriteCommand(command, "warn", LogSeverity.Warn);
             logger.WriteCommand(command, "error", LogSeverity.Error);
-            Assert.Equal(new[] { LoggerLevel.Debug, LoggerLevel.Info, LoggerLevel.Warn }, logger.Entries.Select(e => e.Level));
+            Assert.Equal(new[] { LoggerLevel.Debug, LoggerLevel.Info, LoggerLevel.Warn, LoggerLevel.Error }, logger.Entries.Select(e => e.Level));
             Assert.All(logger.Entries, e => Assert.Contains("WHERE Id = @id", e.Message));
             Assert.All(logger.Entries, e => Assert.Contains("@id: 42", e.Message));
 
@@ -200,7 +204,7 @@ namespace Peltafen.Compliance.Tests
                 Console.SetError(previousError);
             }
 
-            Assert.Equal(3, logger.Entries.Count);
+            Assert.Equal(4, logger.Entries.Count);
             Assert.Contains("fatal:", error.ToString());
             Assert.Contains("@id: 42", error.ToString());
         }
