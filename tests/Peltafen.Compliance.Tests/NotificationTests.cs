@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
-using Abp.Configuration;
 using Abp.Domain.Entities;
 using Abp.Domain.Repositories;
 using Abp.Localization;
@@ -174,14 +173,7 @@ namespace Peltafen.Compliance.Tests
         [Fact]
         public async Task Offline_user_gets_the_notification_by_mail_and_online_user_does_not()
         {
-            await WithUnitOfWorkAsync(null, async () =>
-            {
-                var settings = Resolve<ISettingManager>();
-                await settings.ChangeSettingForApplicationAsync(Abp.Net.Mail.EmailSettingNames.Smtp.Host, _smtp.Host);
-                await settings.ChangeSettingForApplicationAsync(Abp.Net.Mail.EmailSettingNames.Smtp.Port, _smtp.Port.ToString());
-                await settings.ChangeSettingForApplicationAsync(Abp.Net.Mail.EmailSettingNames.Smtp.EnableSsl, "false");
-                await settings.ChangeSettingForApplicationAsync(Abp.Net.Mail.EmailSettingNames.DefaultFromAddress, "noreply@acme.test");
-            });
+            await UseSmtpAsync(_smtp, "noreply@acme.test");
             await Resolve<IOnlineClientManager>().AddAsync(new OnlineClient("conn-ana", "127.0.0.1", _tenant.Id, _ana.Id));
 
             var definition = new DocumentDefinition { Name = "Privacy" };

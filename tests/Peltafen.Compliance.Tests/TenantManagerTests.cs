@@ -83,14 +83,7 @@ namespace Peltafen.Compliance.Tests
         public async Task Activation_mail_carries_the_confirmation_link_and_the_generated_password()
         {
             using var smtp = new SmtpReceiver();
-            await WithUnitOfWorkAsync(null, async () =>
-            {
-                var settings = Resolve<ISettingManager>();
-                await settings.ChangeSettingForApplicationAsync(Abp.Net.Mail.EmailSettingNames.Smtp.Host, smtp.Host);
-                await settings.ChangeSettingForApplicationAsync(Abp.Net.Mail.EmailSettingNames.Smtp.Port, smtp.Port.ToString());
-                await settings.ChangeSettingForApplicationAsync(Abp.Net.Mail.EmailSettingNames.Smtp.EnableSsl, "false");
-                await settings.ChangeSettingForApplicationAsync(Abp.Net.Mail.EmailSettingNames.DefaultFromAddress, "noreply@peltafen.test");
-            });
+            await UseSmtpAsync(smtp, "noreply@peltafen.test");
 
             var tenantId = await Resolve<TenantManager>().CreateWithAdminUserAsync("mailed", "Mailed Inc", " ", "boss@mailed.test", "",
                 true, null, false, true, null, false, "https://app.test/confirm");
