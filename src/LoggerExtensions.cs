@@ -7,10 +7,6 @@ using Castle.Core.Logging;
 
 namespace Peltafen.Compliance
 {
-    //
-    //   M Y   D B   E X T E N S I O N S        ".Common.cs" 
-    //
-
     public static class LoggerExtensions
     {
         /// <summary>
