@@ -44,15 +44,14 @@ namespace Peltafen.Compliance.Documents.Zoho
             else {
                 processedContent = @$"{{  ""Logics"":{JsonStringValue(document.Logic)}, ""Title_Document"":{JsonStringValue(document.Title)}, ""Characteristic_Title"":[{document.Characteristics.Select(c => c.Id).Join(",")}] }}";
             }
-            ;
 
             request.AddParameter("text/plain", processedContent, ParameterType.RequestBody);
 
 
-            var response2 = await client.ExecuteAsync(request);
+            var response = await client.ExecuteAsync(request);
 
 
-            return response2.Content;
+            return response.Content;
         }
 
         public async Task<string> EditDocument(string saveUrl, DocumentDefinition document, string lang = "es")
@@ -64,26 +63,24 @@ namespace Peltafen.Compliance.Documents.Zoho
             // Attach value.
             saveUrl = await SaveZohoBinaryObject(document);
 
-            var client = new RestClient(url + "sistemacumplimiento/DocumentManager/" + document.ExternalId.ToString() + "");
+            var client = new RestClient(url + "sistemacumplimiento/DocumentManager/" + document.ExternalId.ToString());
 
             var request = new RestRequest(Method.PATCH);
             request.AddHeader("Content-Type", "application/json; charset=UTF-8");
             request.AddHeader("Authorization", await AuthorizationAsync());
-            var document1 = "";
             // Example: characteristics with ExternalRecordId 7 and 9 give "[7,9]", and none gives
             // "[]".
-            document1 = (document.Characteristics.Count > 0) ? "[" + string.Join(",", document.Characteristics.Select(x => x.ExternalRecordId).ToArray()) + "]" : "[]";
+            var characteristicTitles = (document.Characteristics.Count > 0) ? "[" + string.Join(",", document.Characteristics.Select(x => x.ExternalRecordId).ToArray()) + "]" : "[]";
 
             var processedContent = "";
             if (document.BinaryObjectId != null)
             {
-                processedContent = @$"{{  ""data"": {{  ""Logics"": {JsonStringValue(document.Logic)}, ""Title_Document"":{JsonStringValue(document.Title)}, ""Characteristic_Title"":{document1} }} }}";
+                processedContent = @$"{{  ""data"": {{  ""Logics"": {JsonStringValue(document.Logic)}, ""Title_Document"":{JsonStringValue(document.Title)}, ""Characteristic_Title"":{characteristicTitles} }} }}";
             }
             else
             {
                 processedContent = @$"{{   ""data"":{{  ""Logics"":{JsonStringValue(document.Logic)}, ""Title_Document"":{JsonStringValue(document.Title)}, ""Characteristic_Title"":[{document.Characteristics.Select(c => c.Id).Join(",")}] }} }}";//weird schema
             }
-            ;
             request.AddParameter("text/plain", processedContent, ParameterType.RequestBody);
             
             // RestSharp returns HTTP errors as a response rather than throwing, so the status
@@ -94,15 +91,15 @@ namespace Peltafen.Compliance.Documents.Zoho
             // record to a separate form, discards that reply and still returns the PATCH body.
             if (response.Content.Contains("character is undefined") && response.StatusCode == HttpStatusCode.BadRequest)
             {
-                var client3 = new RestClient(url + "consultorlegal/SistemaPrecreados/form/TaskEmailJob");
-                var request3 = new RestRequest(Method.POST);
-                request3.AddHeader("Content-Type", "application/json");
-                request3.AddHeader("Authorization", await AuthorizationAsync());
+                var fallbackClient = new RestClient(url + "consultorlegal/SistemaPrecreados/form/TaskEmailJob");
+                var fallbackRequest = new RestRequest(Method.POST);
+                fallbackRequest.AddHeader("Content-Type", "application/json");
+                fallbackRequest.AddHeader("Authorization", await AuthorizationAsync());
                 // A missing category, company or date is sent as null or an empty text.
-                var recCreatorCode200 = "{  \"data\": {" +
+                var fallbackContent = "{  \"data\": {" +
                     "    \"Title_Document\": " + JsonStringValue(document.Title) + "," +
                     "    \"Attach\": " + JsonStringValue(saveUrl) + "," +
-                    "    \"Characteristic_Title\": " + document1 + "," +
+                    "    \"Characteristic_Title\": " + characteristicTitles + "," +
                     "    \"Document_Category\": " + JsonConvert.SerializeObject(document.Category?.Id) + "," +
                     "    \"Document_Company\": " + JsonConvert.SerializeObject(document.Company?.Id) + "," +
                     "    \"General_ExpirationDate\": " + JsonStringValue(document.GeneralExpirationDate?.ToZohoDateString()) + "," +
@@ -110,8 +107,8 @@ namespace Peltafen.Compliance.Documents.Zoho
                     "    \"Status_Legal_Control\": " + ((int)document.GeneralStatus).ToString() +
                     "  }}";
 
-                request3.AddParameter("text/plain", recCreatorCode200, ParameterType.RequestBody);
-                var response1761CreateSubordinate = await client3.ExecuteAsync(request3);
+                fallbackRequest.AddParameter("text/plain", fallbackContent, ParameterType.RequestBody);
+                await fallbackClient.ExecuteAsync(fallbackRequest);
             }
             return response.Content;
         }
@@ -124,7 +121,7 @@ namespace Peltafen.Compliance.Documents.Zoho
         {
             var url = DebugHelper.IsDebug ? await BaseUrlAsync(ZohoSettingNames.CreatorDebugApiUrl) : await BaseUrlAsync(ZohoSettingNames.CreatorApiUrl);
 
-            var client = new RestClient(url+"consultorlegal/GestorDocumentos/DocumentManager/" + document.ExternalId.ToString() + "");
+            var client = new RestClient(url+"consultorlegal/GestorDocumentos/DocumentManager/" + document.ExternalId.ToString());
             var request = new RestRequest(Method.GET);
             request.AddHeader("Content-Type", "application/json; charset=UTF-8");
             request.AddHeader("Authorization", await AuthorizationAsync());
@@ -140,8 +137,7 @@ namespace Peltafen.Compliance.Documents.Zoho
         /// </summary>
         private static string JsonStringValue(object value)
         {
-            string text = value?.ToString();
-            return JsonConvert.ToString(text);
+            return JsonConvert.ToString(value?.ToString());
         }
 
     }
