@@ -46,7 +46,7 @@ namespace Peltafen.Compliance.Documents
         private readonly IZohoApiIntegratorService _zohoApiIntegratorService;
         private readonly IRepository<UserOrganizationUnit, long> _userOrganizationUnitRepository;
         private readonly IRepository<OrganizationUnitDetails, long> _organizationUnitDetailsRepository;
-        private readonly IRepository<Document, long> _documensRepository;
+        private readonly IRepository<Document, long> _documentRepository;
         private readonly IAppNotifier _appNotifier;
         private readonly IAbpSession _abpSession;
         private readonly TenantManager _tenantManager;
@@ -62,7 +62,7 @@ namespace Peltafen.Compliance.Documents
             IZohoApiIntegratorService zohoApiIntegratorService,
             IRepository<UserOrganizationUnit, long> userOrganizationUnitRepository,
             IRepository<OrganizationUnitDetails, long> organizationUnitDetailsRepository,
-            IRepository<Document, long> documensRepository,
+            IRepository<Document, long> documentRepository,
             IAbpSession abpSession,
             IAppNotifier appNotifier,
             IBinaryObjectManager binaryObjectManager,
@@ -77,7 +77,7 @@ namespace Peltafen.Compliance.Documents
             _zohoApiIntegratorService = zohoApiIntegratorService;
             _userOrganizationUnitRepository = userOrganizationUnitRepository;
             _organizationUnitDetailsRepository = organizationUnitDetailsRepository;
-            _documensRepository = documensRepository;
+            _documentRepository = documentRepository;
             _abpSession = abpSession;
             _appNotifier = appNotifier;
             _tenantManager = tenantManager;
@@ -317,7 +317,7 @@ namespace Peltafen.Compliance.Documents
 
             // The validator is registered with the editor service before the status is changed;
             // the returned value is not used.
-            var validator = await _zohoApiIntegratorService.AddDocumentValidator(documentDefinitionId, userIdStr);
+            await _zohoApiIntegratorService.AddDocumentValidator(documentDefinitionId, userIdStr);
             var documentDefinition = await _documentDefinitionRepository.FirstOrDefaultAsync(documentDefinitionId);
             await UpdateDocDefinitionStatusAndRecordTransition(documentDefinition, DocumentDefinitionStatus.Validated);
         }
@@ -358,7 +358,7 @@ namespace Peltafen.Compliance.Documents
                     $"Your document Code {documentDefinition.Code.ToString("D6")} ({documentDefinition.Name})  has been rejected by '{rejectUserFullName ?? "Someone"}'. Please modify the document and resend it back to the reviewer or publish it again.",
                     NotificationSeverity.Warn,
                     new EntityIdentifier(typeof(Document), 0),
-                    new UserIdentifier((int)documentDefinition.TenantId, (long)authorUserId),
+                    new UserIdentifier((int)documentDefinition.TenantId, authorUserId),
                     Enum.GetName(typeof(DocumentDefinitionStatus), documentDefinition.Status));
 
                 // This message goes to the rejecting user, who is the author in this branch, so
@@ -368,7 +368,7 @@ namespace Peltafen.Compliance.Documents
                 $"A document code {documentDefinition.Code.ToString("D6")} ({documentDefinition.Name})  has been rejected by '{rejectUserFullName ?? "Someone"}'. Please modify the document and resend it back to the reviewer or to the person who sent it for modifications. (Please do not reply to this email)",
                 NotificationSeverity.Info,
                 new EntityIdentifier(typeof(Document), 0),
-                new UserIdentifier((int)documentDefinition.TenantId, (long)userObj.Id),
+                new UserIdentifier((int)documentDefinition.TenantId, userObj.Id),
                 Enum.GetName(typeof(DocumentDefinitionStatus), DocumentDefinitionStatus.Draft));
 
                 await _appNotifier.DocumentNeedsValidation(
@@ -478,11 +478,9 @@ namespace Peltafen.Compliance.Documents
                 .Max(d => d.Version);
 
             // 1.- Get zoho orginal document file in binary format
-            BinaryObject fileResult = null;
-
             // A stored file for ZohoFileId is preferred; the editor export is used only when none
             // is found.
-            fileResult = await GetUserFileById(documentDefinition.ZohoFileId, documentDefinition.TenantId);
+            var fileResult = await GetUserFileById(documentDefinition.ZohoFileId, documentDefinition.TenantId);
 
             // Export to Word format our new document version
             // From Zoho / Or form file
