@@ -23,7 +23,7 @@ namespace Peltafen.Compliance.Features
             // Keeps this limit off the pricing table.
             maxUserCountFeature.Attributes["IsVisibleOnPricingTable"] = false;
             
-            var chatFeature = context.Create(
+            context.Create(
                 AppFeatures.ChatFeature,
                 defaultValue: "false",
                 displayName: L("ChatFeature"),

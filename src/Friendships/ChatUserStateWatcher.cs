@@ -16,18 +16,14 @@ namespace Peltafen.Compliance.Friendships
     {
         public void Initialize()
         {
-            var allList = new List<IOnlineClient>();
-
             // Online clients with no user id are no one's friends.
             var friendUserClients = AsyncHelper.RunSync(() => _onlineClientManager.GetAllClientsAsync())
                     .Where(friend => friend.UserId.HasValue && friendListCacheItem.FriendUserIds.Contains(friend.UserId.Value))
                     .ToList();
 
-            allList.AddRange(friendUserClients);
-
             // Distinct collapses several connections of one user, such as two open tabs, into one
             // identifier.
-            var users = allList.Select(l => new UserIdentifier(l.TenantId, l.UserId.GetValueOrDefault())).Distinct().ToList();
+            var users = friendUserClients.Select(l => new UserIdentifier(l.TenantId, l.UserId.GetValueOrDefault())).Distinct().ToList();
 
             var allGroupClients = AsyncHelper.RunSync(() => _onlineClientManager.GetAllClientsAsync());
             // When nobody is online, no cache is refreshed.

@@ -69,8 +69,7 @@ namespace Peltafen.Compliance.Grids
             var cols = JsonSerializer.Deserialize<List<GridConfigColumnDto>>(ent.GridData);
             // Keeps only sorted or pinned columns; {sort:"asc"} stays, while {sort:"",
             // pinned:null} is dropped.
-            cols = cols.Where(t => !(string.IsNullOrEmpty(t.sort) && string.IsNullOrEmpty(t.pinned))).ToList();
-            return cols;
+            return cols.Where(t => !(string.IsNullOrEmpty(t.sort) && string.IsNullOrEmpty(t.pinned))).ToList();
         }
 
         public async Task<GridConfig> Duplicate(UserIdentifier user, long id)
@@ -87,8 +86,7 @@ namespace Peltafen.Compliance.Grids
                 Shared = false,
                 CreatedById = user.UserId,
             };
-            newEnt = await this._gridConfigRepo.InsertAsync(newEnt);
-            return newEnt;
+            return await this._gridConfigRepo.InsertAsync(newEnt);
         }
 
         public async Task<GridConfig> Update(UserIdentifier user, GridConfigUpdate entity)

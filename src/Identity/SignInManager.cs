@@ -35,14 +35,12 @@ namespace Peltafen.Compliance.Identity
 
         public async override Task<IEnumerable<AuthenticationScheme>> GetExternalAuthenticationSchemesAsync()
         {
-            var identityOptions = Options as IdentityOptions;
             // Mutates the options instance before the base lookup, replacing the
             // AppConsts.UserIdentifier claim type; every later reader of this same instance sees
             // the new value.
-            identityOptions.ClaimsIdentity.UserNameClaimType = ReplacedClaimTypes.UserName;
+            Options.ClaimsIdentity.UserNameClaimType = ReplacedClaimTypes.UserName;
 
-            var schemes = await base.GetExternalAuthenticationSchemesAsync();
-            return schemes;
+            return await base.GetExternalAuthenticationSchemesAsync();
         }
     }
 }

@@ -8,9 +8,7 @@ namespace Peltafen.Compliance.Localization
 
         public static CultureInfo GetCultureInfoByChecking(string name)
         {
-            var culture = CultureInfo.GetCultureInfo(name);
-
-            return culture;
+            return CultureInfo.GetCultureInfo(name);
         }
 
         /// <summary>

@@ -41,7 +41,7 @@ public partial class EmailRealTimeNotifier : IRealTimeNotifier, ITransientDepend
     /// </summary>
     public static string SetTemplate(string title, string subTitle, string body)
     {
-        var html = @"
+        return @"
 <html>
 	<head>
 		<title>{title}</title>
@@ -74,7 +74,5 @@ public partial class EmailRealTimeNotifier : IRealTimeNotifier, ITransientDepend
 		</div>
 	</body>
 </html>".Replace("{title}", title).Replace("{subTitle}", subTitle).Replace("{body}", body);
-
-        return html;
     }
 }

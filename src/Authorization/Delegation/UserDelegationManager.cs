@@ -37,7 +37,7 @@ namespace Peltafen.Compliance.Authorization.Delegation
         /// </summary>
         public bool HasActiveDelegation(long sourceUserId, long targetUserId)
         {
-            return (GetAllUserDelegations(sourceUserId, targetUserId).Count()) > 0;
+            return GetAllUserDelegations(sourceUserId, targetUserId).Count() > 0;
         }
 
         /// <summary>
@@ -61,8 +61,7 @@ namespace Peltafen.Compliance.Authorization.Delegation
         /// </summary>
         public async Task<UserDelegation> GetAsync(long userDelegationId)
         {
-            var userDelegation = await _userDelegationRepository.FirstOrDefaultAsync(userDelegationId);
-            return userDelegation;
+            return await _userDelegationRepository.FirstOrDefaultAsync(userDelegationId);
         }
     }
 }

@@ -137,7 +137,7 @@ namespace Peltafen.Compliance.Friendships.Cache
                 cachedUserFriendsJson = _cachePool.Get(userIdentifier.ToUserIdentifierString(), key => GetUserFriendsCacheItemFromDatabase(userIdentifier).ToJsonString()) as string;
             }
 
-            var cachedUserFriends = cachedUserFriendsJson.IsNullOrEmpty() ? GetCacheItemOrNull(userIdentifier).ToJsonString() : cachedUserFriendsJson.ToString();
+            var cachedUserFriends = cachedUserFriendsJson.IsNullOrEmpty() ? GetCacheItemOrNull(userIdentifier).ToJsonString() : cachedUserFriendsJson;
 
             if (!_userCache.Keys.Contains(userIdentifier.ToString()))
             {

@@ -19,7 +19,7 @@ public class TwilioSmsSender : ISmsSender, ITransientDependency
         TwilioClient.Init(_twilioSmsSenderConfiguration.AccountSid, _twilioSmsSenderConfiguration.AuthToken);
             
         // A failed send surfaces as an exception from CreateAsync.
-        var smsMessage = await MessageResource.CreateAsync(
+        await MessageResource.CreateAsync(
             to: new PhoneNumber(number),    //Cell Phone Number
             from: new PhoneNumber(_twilioSmsSenderConfiguration.SenderNumber),    //Twilio Phone Number
             body: message);
