@@ -10,8 +10,8 @@ namespace Peltafen.Compliance.Configuration
             // The root is built before the key vault step and returned as is. Sources added to the
             // builder later do not reach it.
             var newConfigurationRoot = builder.Build();
-            var myConfig = new AppAzureKeyVaultConfigurer();
-            myConfig.Configure(builder, newConfigurationRoot);
+            var azureKeyVaultConfigurer = new AppAzureKeyVaultConfigurer();
+            azureKeyVaultConfigurer.Configure(builder, newConfigurationRoot);
             return newConfigurationRoot;
         }
     }

@@ -16,13 +16,13 @@ namespace Peltafen.Compliance.EntityHistory
         /// </summary>
         public Dictionary<string, object> GetConfig(CustomConfigProviderContext customConfigProviderContext)
         {
-            var audlitingSelectors = customConfigProviderContext.IocResolver.Resolve<IAbpStartupConfiguration>()
+            var auditingSelectors = customConfigProviderContext.IocResolver.Resolve<IAbpStartupConfiguration>()
                 .Auditing.Selectors;
 
             var enabledEntities = new List<string>();
             foreach (var type in EntityHistoryHelper.TrackedTypes)
             {
-                if (audlitingSelectors.Any(s => s.Predicate(type)))
+                if (auditingSelectors.Any(s => s.Predicate(type)))
                 {
                     enabledEntities.Add(type.FullName);
                 }

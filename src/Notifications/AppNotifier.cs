@@ -278,9 +278,9 @@ public class AppNotifier : ComplianceDomainServiceBase, IAppNotifier
     /// Edition ids are turned into strings, so the message shows numbers such as 3 and 7 instead of
     /// edition names.
     /// </summary>
-    public Task<TResult> TenantsMovedToEdition<TResult>(UserIdentifier argsUser, int sourceEditionId, int targetEditionId)
+    public Task<TResult> TenantsMovedToEdition<TResult>(UserIdentifier user, int sourceEditionId, int targetEditionId)
     {
-        return TenantsMovedToEdition(argsUser, sourceEditionId.ToString(), targetEditionId.ToString())
+        return TenantsMovedToEdition(user, sourceEditionId.ToString(), targetEditionId.ToString())
             .ContinueWith(task =>
             {
                 // Rethrows any failure of the inner task, so the returned task faults too.

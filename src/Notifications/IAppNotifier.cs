@@ -51,7 +51,7 @@ public interface IAppNotifier
 
     Task TenantsMovedToEdition(UserIdentifier user, string sourceEditionName, string targetEditionName);
 
-    Task<TResult> TenantsMovedToEdition<TResult>(UserIdentifier argsUser, int sourceEditionId, int targetEditionId);
+    Task<TResult> TenantsMovedToEdition<TResult>(UserIdentifier user, int sourceEditionId, int targetEditionId);
 
     Task SomeUsersCouldntBeImported(UserIdentifier user, string fileToken, string fileType, string fileName);
 
