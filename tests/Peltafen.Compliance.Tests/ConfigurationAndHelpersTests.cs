@@ -40,7 +40,7 @@ namespace Peltafen.Compliance.Tests
         [Fact]
         public void AppConfigurations_merges_environment_file_and_variables_over_appsettings()
         {
-            var folder = Directory.CreateTempSubdirectory("issue13").FullName;
+            var folder = Directory.CreateTempSubdirectory("appconfigurations").FullName;
             try
             {
                 File.WriteAllText(Path.Combine(folder, "appsettings.json"), "{\"App\":{\"Name\":\"base\",\"Kept\":\"yes\",\"FromEnv\":\"file\"}}");
@@ -84,8 +84,8 @@ namespace Peltafen.Compliance.Tests
             try
             {
                 var value = Guid.NewGuid().ToString("N");
-                Resolve<IAppConfigurationWriter>().Write("Issue13:Section:Key", value);
-                Assert.Equal(value, Resolve<IAppConfigurationAccessor>().Configuration["Issue13:Section:Key"]);
+                Resolve<IAppConfigurationWriter>().Write("Test:Section:Key", value);
+                Assert.Equal(value, Resolve<IAppConfigurationAccessor>().Configuration["Test:Section:Key"]);
             }
             finally
             {
@@ -120,7 +120,7 @@ namespace Peltafen.Compliance.Tests
             Assert.False(before.IsEnabled);
             Assert.Empty(before.EnabledEntities);
 
-            configuration.Auditing.Selectors.Add(new NamedTypeSelector("Issue13", t => t == typeof(User) || t == typeof(Document) || t == typeof(string)));
+            configuration.Auditing.Selectors.Add(new NamedTypeSelector("Tracked", t => t == typeof(User) || t == typeof(Document) || t == typeof(string)));
             var after = (EntityHistoryUiSetting)provider.GetConfig(context)["enabledEntities"];
             Assert.True(after.IsEnabled);
             Assert.Equal(new[] { typeof(User).FullName, typeof(Document).FullName }, after.EnabledEntities);
@@ -135,7 +135,7 @@ namespace Peltafen.Compliance.Tests
             Assert.Equal("25", maxUserCount.GetValueText("25", localizationContext));
             Assert.Equal("0", maxUserCount.GetValueText(maxUserCount.DefaultValue, localizationContext));
 
-            var combo = new Feature("Issue13.Combo", "dash", inputType: new ComboboxInputType(
+            var combo = new Feature("Test.Combo", "dash", inputType: new ComboboxInputType(
                 new StaticLocalizableComboboxItemSource(new LocalizableComboboxItem("dash", new LocalizableString("Dashboard", ComplianceConsts.LocalizationSourceName)))));
             var previous = CultureInfo.CurrentUICulture;
             try
